@@ -81,7 +81,7 @@ public class EndingScene : SceneBase
 		{
 			// Set to int.MaxValue so this end branch runs only once.
 			lineLength = int.MaxValue;
-			if (GameInitialize.Lang == GameInitialize.LangType.Jp)
+			if (GameInitialize.Lang == GameInitialize.Language.ja)
 			{
 				Game.NewText(0f, 0f, 22, "(C) 2015-2019 PRIRITEC @n(C) 2015-2019 garbevo", 34, new Rect(0f, 720f, 1280f, 720f), Color.white, Game.TextAlign.Center);
 			}

@@ -440,7 +440,7 @@ public sealed class Game : MonoBehaviour
 		return (fontsize >= 20 || Screen.width > 1024) ? 64 : 16;
 	}
 
-	public static GameObject NewText(float x, float y, int priority, string str, int fontsize, Rect inRect, Color color = default(Color), TextAlign align = TextAlign.Center)
+	public static GameObject NewText(float x, float y, int priority, string str, int fontsize, Rect inRect = default(Rect), Color color = default(Color), TextAlign align = TextAlign.Center)
 	{
 		lastChar = str;
 		str = str.Replace("@n", "\n");
@@ -503,7 +503,7 @@ public sealed class Game : MonoBehaviour
 		{
 			gameObject.transform.position = new Vector3(x - 640f + (inRect.width - size.x * 100f), -y + 360f - (inRect.height - size.y * 100f) / 2f, -priority);
 		}
-		if (align == TextAlign.None)
+		if (align == TextAlign.None || (inRect.width == 0f && inRect.height == 0f))
 		{
 			gameObject.transform.position = new Vector3(x - 640f, -y + 360f, -priority);
 		}

@@ -37,7 +37,7 @@ public class LanguageSelectScene : SceneBase
         black.Scale(new Vector3(80f, 45f));
 
         // Once a language is confirmed, control passes to the splash scene.
-        StartCoroutine(LanguageSelect(() => { Game.ChangeScene<SplashScene>(false); }));
+        StartCoroutine(LanguageSelect(() => { Game.ChangeScene("SplashScene", Game.SceneMode.Single); }));
     }
 
 

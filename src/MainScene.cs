@@ -132,7 +132,7 @@ public class MainScene : SceneBase
 
     static System.Random r = new System.Random();
 
-    public static void StartMain(string script, string label, bool isLoad, bool isBad)
+    public static void StartMain(string script, string label, bool isLoad = false, bool isBad = false)
     {
         Debug.Log("メインシーンスタート");
         // The setup runs after the scene load. This task finds the MainScene object that has just

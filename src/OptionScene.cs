@@ -578,6 +578,7 @@ public class OptionScene : SceneBase
 		this.Separator("opt_tl03");
 		this.Button("opt_sys_l14", 1, "b10_e_on", OptionScene.ButtonName.INITIALIZE, string.Empty, string.Empty);
 		this.Button("opt_sys_l22", 1, "b10_e_on", OptionScene.ButtonName.UNLOCK, string.Empty, string.Empty);
+		this.Button("opt_sys_l23", 1, "b10_e_on", OptionScene.ButtonName.LICENSE, string.Empty, string.Empty);
 		this.LoadOptionFlag();
 		this.key.ClearCursor(null);
 		KeyInput.SetAutoOrder(this.DummyButton.ToArray(), 1f, 1f, 3.40282347E+38f, 3.40282347E+38f);

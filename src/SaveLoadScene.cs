@@ -222,7 +222,7 @@ public class SaveLoadScene : SceneBase
         root.name = "SLOT" + slot;
         root.transform.parent = Slot.transform;
 
-        var button = Game.NewButton(x, y, "c02_off", 30, autoScale: true);
+        var button = Game.NewButton(x, y, "c02_off", 30);
         DummyButtons.Add(button);
         button.OnClicked = () =>
         {
@@ -272,7 +272,7 @@ public class SaveLoadScene : SceneBase
             var date = meta.DateStringMeta;
             var color = Color.white;
 
-            if (GameInitialize.Lang == SystemLanguage.English)
+            if (GameInitialize.Lang == GameInitialize.Language.en)
 			{
                 // Stored dates are yyyy/MM/dd HH:mm; for English they are rewritten as MM/dd/yyyy
                 // HH:mm, and any other format is shown as stored.

@@ -47,7 +47,7 @@ public class SceneBase : MonoBehaviour
         {
             // Nearly invisible full-screen button at layer -1, created after SceneStart, so that
             // it sits behind the scene's own buttons.
-            var background = Game.NewButton(0, 0, "black", -1, autoScale: true);
+            var background = Game.NewButton(0, 0, "black", -1);
             background.Scale(new Vector3(80, 45, 1));
             background.gameObject.SetAlpha(0.01f);
             background.name = "BackgroundButton";

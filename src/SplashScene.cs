@@ -39,7 +39,7 @@ public class SplashScene : SceneBase
         // loaded as a resource.
         StartCoroutine(Logo("logo_large", () =>
         {
-            if (GameInitialize.Lang == SystemLanguage.English)
+            if (GameInitialize.Lang == GameInitialize.Language.en)
             {
                 StartCoroutine(Logo("norrelor_logo_thicker_outline", () =>
                 {

@@ -82,10 +82,18 @@ public class SpriteBase : MonoBehaviour
 		}
 	}
 
-	public void SetAnimation(int interval, string[] anim)
+	public void SetAnimation(int interval, params string[] anim)
 	{
 		Animation = Game.NewFrameAnimation(anim);
 		AnimationInterval = interval;
+	}
+
+	public void SetTexture(string image)
+	{
+		Texture2D texture = Game.LoadStreamImage(image, true);
+		GetComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
+		ImageName = image;
+		Size = new Vector2(texture.width, texture.height);
 	}
 
 	public float Width()

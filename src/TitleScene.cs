@@ -34,7 +34,7 @@ public class TitleScene : SceneBase {
         //背景作成
         var backButton = new Object();
 
-        if (GameInitialize.Lang==SystemLanguage.English)
+        if (GameInitialize.Lang==GameInitialize.Language.en)
         {
             backButton = Resources.Load("ss/n_back02_en/titleback_Control");
         }
@@ -46,7 +46,7 @@ public class TitleScene : SceneBase {
         GameObject back = (GameObject)Object.Instantiate(backButton);
         back.transform.parent = SSView.transform;
 
-        if (GameInitialize.Lang == SystemLanguage.English)
+        if (GameInitialize.Lang == GameInitialize.Language.en)
         {
             // タイトル画面にライセンスを表示
                 t = Game.NewSprite(25, 640, "t_license");
