@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The engine stand-in is one static world, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the player does (first scene GameInitialize, a fresh persistentDataPath)
+/// and types the same kinds of input: keys, clicks at layout positions, swipes, the wheel, waits.
+/// </summary>
+public sealed class GameDriver : IDisposable
+{
+	public readonly string Data;
+
+	/// <param name="prepare">writes saved data into the fresh data folder before the start</param>
+	public GameDriver(Action<string> prepare = null)
+	{
+		Data = Path.Combine(Path.GetTempPath(), "vn-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Data);
+		if (prepare != null)
+		{
+			prepare(Data);
+		}
+		Simulation.Reset();
+		Application.dataPath = Src;
+		Application.persistentDataPath = Data;
+		Simulation.Start("GameInitialize");
+		Simulation.Step();
+	}
+
+	public static string Src
+	{
+		get
+		{
+			for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			{
+				if (File.Exists(Path.Combine(dir.FullName, "src", "Assembly-CSharp.csproj")))
+				{
+					return Path.Combine(dir.FullName, "src");
+				}
+			}
+			throw new DirectoryNotFoundException("src");
+		}
+	}
+
+	public string Scene => SceneManager.GetActiveScene().name;
+
+	public void Wait(float seconds) => Simulation.Run(seconds);
+
+	/// <summary>Runs frames until the condition holds; false when it never did within the time.</summary>
+	public bool WaitFor(Func<bool> condition, float seconds = 20f)
+	{
+		for (int i = 0; i < seconds * 60; i++)
+		{
+			if (condition())
+			{
+				return true;
+			}
+			Simulation.Step();
+		}
+		return condition();
+	}
+
+	public void WaitScene(string name, float seconds = 20f)
+	{
+		if (!WaitFor(() => Scene == name && !Game.SceneChangeLock, seconds))
+		{
+			throw new Exception("scene " + name + " not reached; at " + Scene);
+		}
+		Wait(0.5f);
+	}
+
+	public void Key(KeyCode key)
+	{
+		Simulation.SetKey(key, true);
+		Simulation.Step();
+		Simulation.SetKey(key, false);
+		Simulation.Step();
+	}
+
+	/// <summary>Mouse down and up at x,y of the 1280×720 layout, origin top-left.</summary>
+	public void Click(float x, float y)
+	{
+		Vector2 p = new Vector2(x, Screen.height - y);
+		Simulation.SetMouse(p, true);
+		Simulation.Step();
+		Simulation.SetMouse(p, false);
+		Simulation.Step();
+	}
+
+	/// <summary>Clicks where the object stands on screen.</summary>
+	public void Click(Component target)
+	{
+		Vector3 p = target.transform.position;
+		Click(p.x + 640f, 360f - p.y);
+	}
+
+	public void Click(string image) => Click(Button(image));
+
+	public void Swipe(float x1, float y1, float x2, float y2)
+	{
+		Vector2 from = new Vector2(x1, Screen.height - y1);
+		Vector2 to = new Vector2(x2, Screen.height - y2);
+		Vector2 last = from;
+		for (int i = 0; i <= 6; i++)
+		{
+			Vector2 p = Vector2.Lerp(from, to, i / 6f);
+			Simulation.SetTouches(new Touch { position = p, deltaPosition = p - last, phase = i == 0 ? TouchPhase.Began : (i == 6 ? TouchPhase.Ended : TouchPhase.Moved) });
+			Simulation.Step();
+			last = p;
+		}
+		Simulation.Step();
+	}
+
+	public void Wheel(float n)
+	{
+		Simulation.SetWheel(n);
+		Simulation.Step();
+	}
+
+	/// <summary>The active button showing the image, the one drawn on top first.</summary>
+	public Button Button(string image)
+	{
+		Button b = UnityEngine.Object.FindObjectsOfType<Button>().Where(x => x.ImageName == image || x.NormalImageName == image || x.name == image)
+			.OrderByDescending(x => x.GetComponent<Renderer>().sortingOrder).FirstOrDefault();
+		if (b == null)
+		{
+			throw new Exception("no button " + image + " in " + Scene);
+		}
+		return b;
+	}
+
+	public bool Has(string image) => Sprites.Contains(image);
+
+	/// <summary>The texts on screen (active, not transparent).</summary>
+	public List<string> Texts => UnityEngine.Object.FindObjectsOfType<TextMesh>()
+		.Where(t => t.color.a > 0f && t.GetComponent<Renderer>().enabled).Select(t => t.text).ToList();
+
+	/// <summary>The image names of the sprites on screen.</summary>
+	public List<string> Sprites => UnityEngine.Object.FindObjectsOfType<SpriteBase>()
+		.Where(s => s.GetComponent<SpriteRenderer>() != null && s.GetComponent<SpriteRenderer>().color.a > 0f).Select(s => s.ImageName).ToList();
+
+	/// <summary>Language choice (Japanese or English), the splash and the movie, up to the title.</summary>
+	public void ToTitle(bool english = false)
+	{
+		WaitScene("LanguageSelectScene");
+		Click(english ? 325 : 725, 310);
+		Click(455, 465);
+		WaitScene("SplashScene");
+		WaitFor(() => Scene == "TitleScene", 30f);
+		if (Scene != "TitleScene")
+		{
+			Wait(1.5f);
+			Key(KeyCode.Return);
+		}
+		WaitScene("TitleScene", 30f);
+	}
+
+	/// <summary>Title → New game → the story's first message.</summary>
+	public MainScene NewGame(bool english = false)
+	{
+		ToTitle(english);
+		Click("tb01_off");
+		WaitScene("MainScene");
+		return UnityEngine.Object.FindObjectsOfType<MainScene>().First();
+	}
+
+	public void Dispose()
+	{
+		Simulation.Reset();
+		try
+		{
+			Directory.Delete(Data, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+}
