@@ -724,10 +724,10 @@ public class MainScene : SceneBase
                             // still recorded so the backlog can replay it.
                             if (speed != Speed.Skip || !already)
                             {
-                                SoundController.PlayVoice(param[0], param[1], () => { voiceWait = false; });
                                 // voiceWait holds auto mode back until the voice-finished callback
-                                // clears it. See the auto branch in Update.
+                                // clears it (at once when there is no clip). See the auto branch in Update.
                                 voiceWait = true;
+                                SoundController.PlayVoice(param[0], param[1], () => { voiceWait = false; });
                             }
 
                             lastVoice = param[0] + "|" + param[1];
