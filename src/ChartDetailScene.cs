@@ -243,7 +243,7 @@ public class ChartDetailScene : SceneBase {
 					data.secret = int.Parse(s[6]);
 					// Links the node above to this one so elementLine can test whether the lower
 					// label is reached.
-					if(numLine > 1)
+					if(numLine >= 1)
 					{
 						ChartNode temp = ret[numLine - 1][pos];
 						temp.down = data;
