@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -26,10 +28,63 @@ public sealed class GameDriver : IDisposable
 			prepare(Data);
 		}
 		Simulation.Reset();
+		ResetGameStatics();
 		Application.dataPath = Src;
 		Application.persistentDataPath = Data;
 		Simulation.Start("GameInitialize");
 		Simulation.Step();
+	}
+
+	/// <summary>
+	/// A new start of the player is a new process: the game's static fields go back to the values
+	/// they had when the tests' assembly was loaded, collections with their first contents, so no
+	/// state is carried over from an earlier test.
+	/// </summary>
+	public static void ResetGameStatics()
+	{
+		foreach (var (field, value, items) in firstStatics)
+		{
+			if (!field.IsInitOnly)
+			{
+				field.SetValue(null, value);
+			}
+			if (items != null)
+			{
+				Type type = value.GetType();
+				type.GetMethod("Clear", Type.EmptyTypes).Invoke(value, null);
+				MethodInfo add = type.GetMethod("Push") ?? type.GetMethod("Enqueue") ?? type.GetMethods().First(m => m.Name == "Add" && m.GetParameters().Length == (value is IDictionary ? 2 : 1));
+				foreach (object item in type.GetMethod("Push") != null ? items.Reverse() : items)
+				{
+					add.Invoke(value, item is DictionaryEntry e ? new[] { e.Key, e.Value } : new[] { item });
+				}
+			}
+		}
+	}
+
+	static List<(FieldInfo, object, object[])> firstStatics;
+
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void KeepFirstStatics()
+	{
+		firstStatics = new List<(FieldInfo, object, object[])>();
+		foreach (Type type in typeof(Game).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral))
+			{
+				object value = field.GetValue(null);
+				object[] items = null;
+				if (value is IDictionary dictionary)
+				{
+					items = dictionary.Cast<DictionaryEntry>().Select(e => (object)e).ToArray();
+				}
+				else if (value is IEnumerable list && !(value is Array) && !(value is string) && value.GetType().GetMethod("Clear", Type.EmptyTypes) != null)
+				{
+					items = list.Cast<object>().ToArray();
+				}
+				firstStatics.Add((field, value, items));
+			}
+		}
 	}
 
 	public static string Src
