@@ -16,18 +16,6 @@ public class RuleTests
 
 	static object Call(object o, string m, params object[] a) => o.GetType().GetMethod(m, All).Invoke(o, a);
 
-	// The game keeps state in statics that live once a run (saved data, sound table, locks a test
-	// may have left held); each test starts from fresh ones.
-	static GameDriver Fresh() => new GameDriver(_ =>
-	{
-		SaveData.Initialize();
-		SoundController.BGMPath.Clear();
-		SoundController.SEPath.Clear();
-		Game.SceneChangeLock = KeyInput.AllLock = false;
-		SceneBase.SceneChangeTask.Clear();
-		typeof(VideoPlayer).GetField("playLock", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-	});
-
 	static void Press(KeyCode k, bool down)
 	{
 		Simulation.SetKey(k, down);
@@ -104,7 +92,7 @@ public class RuleTests
 		[Fact]
 		public void DeleteAllDataSparesTheLanguageFile()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				game.ToTitle();
 				string lang = Path.Combine(game.Data, "LANGUAGE", GameInitialize.LangDataName);
@@ -138,7 +126,7 @@ public class RuleTests
 		[Fact]
 		public void BranchesJumpsComparesAndSavePreview()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				MainScene m = game.NewGame();
 				game.Wait(1);
@@ -179,7 +167,7 @@ public class RuleTests
 		[Fact]
 		public void SelectLimitedBadgesLocksAndPick()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				MainScene m = game.NewGame();
 				game.Wait(1);
@@ -222,7 +210,7 @@ public class RuleTests
 		[Fact]
 		public void AutoOrderPicksTheNearestOnEachSide()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				game.WaitScene("LanguageSelectScene");
 				Button c = Game.NewButton(640, 360, "c"), l = Game.NewButton(340, 360, "l"), r = Game.NewButton(940, 360, "r");
@@ -243,7 +231,7 @@ public class RuleTests
 		[Fact]
 		public void SubmitAndCancelActOnRelease()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				game.WaitScene("LanguageSelectScene");
 				KeyInput key = UnityEngine.Object.FindObjectsOfType<LanguageSelectScene>().First().key;
@@ -273,7 +261,7 @@ public class RuleTests
 		[Fact]
 		public void ClickNeedsTheReleaseWithin25Px()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				game.WaitScene("LanguageSelectScene");
 				Button b = Game.NewEmptyButton(900, 550, 200, 100, 500);
@@ -399,7 +387,7 @@ public class RuleTests
 		[Fact]
 		public void ScrollClampsToItsBounds()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				game.WaitScene("LanguageSelectScene");
 				Scroll s = new GameObject("Scroller").AddComponent<Scroll>();
@@ -430,7 +418,7 @@ public class RuleTests
 		[Fact]
 		public void BgmFadesInFiveStepsPerUnit()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				game.WaitScene("LanguageSelectScene");
 				SoundController sound = GameObject.Find("SoundController").GetComponent<SoundController>();
@@ -463,7 +451,7 @@ public class RuleTests
 		[Fact]
 		public void OptionSliderIndexMapping()
 		{
-			using (var game = Fresh())
+			using (var game = new GameDriver())
 			{
 				game.ToTitle();
 				game.Click("tb02_off");
