@@ -78,9 +78,13 @@ public static class GameExtention
 		return r != null ? r.bounds.size.y : 0f;
 	}
 
+	// The top-left corner stays where it was, as the full-screen layers (Scale 80x45 of a 16x16
+	// image at 0,0) and the border panels around the screen expect.
 	public static void ScaleTo(this GameObject obj, Vector3 scale)
 	{
+		Vector2 topLeft = obj.Pos2(obj.transform.position);
 		obj.transform.localScale = scale;
+		obj.transform.position = obj.Pos3(topLeft.x, topLeft.y);
 	}
 
 	// The world position that puts the object's top-left corner at x,y of the layout.
