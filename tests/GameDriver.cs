@@ -37,7 +37,8 @@ public sealed class GameDriver : IDisposable
 
 	/// <summary>
 	/// A new start of the player is a new process: the game's static fields go back to the values
-	/// they had when the tests' assembly was loaded, collections with their first contents, so no
+	/// they had when the tests' assembly was loaded, collections with their first contents, the
+	/// game's own objects made anew, so no
 	/// state is carried over from an earlier test.
 	/// </summary>
 	public static void ResetGameStatics()
@@ -46,7 +47,9 @@ public sealed class GameDriver : IDisposable
 		{
 			if (!field.IsInitOnly)
 			{
-				field.SetValue(null, value);
+				// An object of the game's own (saved data) is made anew, as its initialiser did.
+				bool own = value != null && items == null && value.GetType().Assembly == typeof(Game).Assembly && value.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+				field.SetValue(null, own ? Activator.CreateInstance(value.GetType(), true) : value);
 			}
 			if (items != null)
 			{
@@ -147,11 +150,14 @@ public sealed class GameDriver : IDisposable
 		Simulation.Step();
 	}
 
-	/// <summary>Clicks where the object stands on screen.</summary>
+	/// <summary>
+	/// Clicks where the object stands, a quarter pixel inside the screen: a 1×1 placeholder button
+	/// on the screen's edge is half under the border panels around it.
+	/// </summary>
 	public void Click(Component target)
 	{
 		Vector3 p = target.transform.position;
-		Click(p.x + 640f, 360f - p.y);
+		Click(Math.Clamp(p.x + 640f, 0.25f, 1279.75f), Math.Clamp(360f - p.y, 0.25f, 719.75f));
 	}
 
 	public void Click(string image) => Click(Button(image));

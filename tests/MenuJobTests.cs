@@ -15,7 +15,7 @@ public class MenuJobTests
 
 	static bool Shows(GameDriver game, string s) => game.Texts.Any(t => Flat(t).Contains(Flat(s)));
 
-	static void See(GameDriver game, string s) => Assert.True(game.WaitFor(() => Shows(game, s), 10f), "not shown: " + s + " in " + game.Scene + ": " + string.Join(" | ", game.Texts) + " // " + string.Join(" ", game.Sprites));
+	static void See(GameDriver game, string s) => Assert.True(game.WaitFor(() => Shows(game, s), 10f), "not shown: " + s + " in " + game.Scene + ": " + string.Join(" | ", game.Texts));
 
 	// The button showing the image that comes first in the given order.
 	static Button Pick(string image, Func<Button, float> order) => UnityEngine.Object.FindObjectsOfType<Button>()
@@ -122,6 +122,9 @@ public class MenuJobTests
 			string[] s = Lines("scenario01_start");
 			See(game, s[8]);
 			game.Wait(2);
+			game.Key(KeyCode.Return);
+			See(game, s[15]);
+			game.Wait(2);
 			game.Click("xb05_off");
 			game.WaitScene("ChartSelectScene");
 			game.Click("b_save_off");
@@ -139,7 +142,7 @@ public class MenuJobTests
 			game.Click("b01_off");
 			game.WaitScene("MainScene");
 			game.Key(KeyCode.Return);
-			See(game, s[15]);
+			See(game, s[20]);
 			game.Click("xb05_off");
 			game.WaitScene("ChartSelectScene");
 			game.Click("b_load_off");
@@ -148,14 +151,14 @@ public class MenuJobTests
 			Assert.Contains(game.Texts, t => Regex.IsMatch(t, @"^\d{4}/\d{2}/\d{2} \d{2}:\d{2}$"));
 			string[] white = Lines("save_whitelist")[0].Split(',');
 			Assert.True(Shows(game, white[0]) && Shows(game, white[1]));
-			Assert.True(Shows(game, Regex.Replace(s[8], @"\s", "").Substring(0, 10)));
+			Assert.True(Shows(game, Regex.Replace(s[15], @"\s", "").Substring(0, 10)));
 			game.Click(Pick("c02_off", b => Math.Abs(b.InitialPos.y - 250)));
 			game.Wait(0.5f);
 			See(game, StrList.getStr(28));
 			game.Click("b02a_off");
 			game.WaitScene("MainScene");
-			See(game, s[8]);
-			Assert.False(Shows(game, s[15]));
+			See(game, s[15]);
+			Assert.False(Shows(game, s[20]));
 		}
 	}
 
@@ -167,7 +170,14 @@ public class MenuJobTests
 			game.ToTitle();
 			game.Click("tb02_off");
 			game.WaitScene("OptionScene");
-			game.Click("b10_d_on");
+			Button skipAll = game.Button("b10_d_on");
+			// The row stands below the screen until the cursor brings it up.
+			for (int i = 0; i < 10 && skipAll.transform.position.y < -340f; i++)
+			{
+				game.Key(KeyCode.DownArrow);
+				game.Wait(0.3f);
+			}
+			game.Click(skipAll);
 			game.Wait(0.5f);
 			Assert.True(game.Has("b10_d_off"));
 			game.Key(KeyCode.LeftControl);
