@@ -503,7 +503,7 @@ public sealed class Game : MonoBehaviour
 		{
 			gameObject.transform.position = new Vector3(x - 640f + (inRect.width - size.x * 100f), -y + 360f - (inRect.height - size.y * 100f) / 2f, -priority);
 		}
-		if (align == TextAlign.None || (inRect.width == 0f && inRect.height == 0f))
+		if (align == TextAlign.None)
 		{
 			gameObject.transform.position = new Vector3(x - 640f, -y + 360f, -priority);
 		}
