@@ -12,7 +12,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Starts the game as the player does (first scene GameInitialize, a fresh persistentDataPath)
-/// and types the same kinds of input: keys, clicks at layout positions, swipes, the wheel, waits.
+/// and types its input through the player stand-in's own commands: keys, clicks at layout
+/// positions, swipes, the wheel, waits.
 /// </summary>
 public sealed class GameDriver : IDisposable
 {
@@ -90,20 +91,7 @@ public sealed class GameDriver : IDisposable
 		}
 	}
 
-	public static string Src
-	{
-		get
-		{
-			for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-			{
-				if (File.Exists(Path.Combine(dir.FullName, "src", "Assembly-CSharp.csproj")))
-				{
-					return Path.Combine(dir.FullName, "src");
-				}
-			}
-			throw new DirectoryNotFoundException("src");
-		}
-	}
+	public static string Src => Player.FindSrc();
 
 	public string Scene => SceneManager.GetActiveScene().name;
 
@@ -132,23 +120,10 @@ public sealed class GameDriver : IDisposable
 		Wait(0.5f);
 	}
 
-	public void Key(KeyCode key)
-	{
-		Simulation.SetKey(key, true);
-		Simulation.Step();
-		Simulation.SetKey(key, false);
-		Simulation.Step();
-	}
+	public void Key(KeyCode key) => Player.Command("key " + key);
 
 	/// <summary>Mouse down and up at x,y of the 1280×720 layout, origin top-left.</summary>
-	public void Click(float x, float y)
-	{
-		Vector2 p = new Vector2(x, Screen.height - y);
-		Simulation.SetMouse(p, true);
-		Simulation.Step();
-		Simulation.SetMouse(p, false);
-		Simulation.Step();
-	}
+	public void Click(float x, float y) => Player.Command(FormattableString.Invariant($"click {x} {y}"));
 
 	/// <summary>
 	/// Clicks where the object stands, a quarter pixel inside the screen: a 1×1 placeholder button
@@ -162,26 +137,9 @@ public sealed class GameDriver : IDisposable
 
 	public void Click(string image) => Click(Button(image));
 
-	public void Swipe(float x1, float y1, float x2, float y2)
-	{
-		Vector2 from = new Vector2(x1, Screen.height - y1);
-		Vector2 to = new Vector2(x2, Screen.height - y2);
-		Vector2 last = from;
-		for (int i = 0; i <= 6; i++)
-		{
-			Vector2 p = Vector2.Lerp(from, to, i / 6f);
-			Simulation.SetTouches(new Touch { position = p, deltaPosition = p - last, phase = i == 0 ? TouchPhase.Began : (i == 6 ? TouchPhase.Ended : TouchPhase.Moved) });
-			Simulation.Step();
-			last = p;
-		}
-		Simulation.Step();
-	}
+	public void Swipe(float x1, float y1, float x2, float y2) => Player.Command(FormattableString.Invariant($"swipe {x1} {y1} {x2} {y2}"));
 
-	public void Wheel(float n)
-	{
-		Simulation.SetWheel(n);
-		Simulation.Step();
-	}
+	public void Wheel(float n) => Player.Command(FormattableString.Invariant($"wheel {n}"));
 
 	/// <summary>The active button showing the image, the one drawn on top first.</summary>
 	public Button Button(string image)

@@ -40,7 +40,7 @@ public static class Player
 		return 0;
 	}
 
-	static string FindSrc()
+	public static string FindSrc()
 	{
 		foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
 		{
@@ -67,7 +67,8 @@ public static class Player
 		return new Vector2(Num(x), Screen.height - Num(y));
 	}
 
-	static void Command(string line)
+	// One typed command; the tests type theirs through here too.
+	public static void Command(string line)
 	{
 		string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string cmd = a.Length > 0 ? a[0] : string.Empty;
