@@ -9,8 +9,6 @@ public class ExtraJobTests
 	// Writes common.json with these global flags set, through SaveData as the game writes it.
 	static Action<string> Flags(params int[] flags) => dir =>
 	{
-		Application.persistentDataPath = dir;
-		SaveData.Initialize();
 		SaveData.convertSaveData();
 		foreach (int f in flags)
 		{

@@ -24,14 +24,17 @@ public sealed class GameDriver : IDisposable
 	{
 		Data = Path.Combine(Path.GetTempPath(), "vn-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Data);
-		if (prepare != null)
-		{
-			prepare(Data);
-		}
 		Simulation.Reset();
 		ResetGameStatics();
 		Application.dataPath = Src;
 		Application.persistentDataPath = Data;
+		if (prepare != null)
+		{
+			// What the game keeps comes back from the files alone.
+			prepare(Data);
+			Simulation.Reset();
+			ResetGameStatics();
+		}
 		Simulation.Start("GameInitialize");
 		Simulation.Step();
 	}

@@ -26,8 +26,6 @@ public class MenuJobTests
 	// Saved data written by SaveData itself: the global flags and the labels read.
 	static Action<string> Saved(int[] flags, params string[] labels) => dir =>
 	{
-		Application.persistentDataPath = dir;
-		SaveData.Initialize();
 		foreach (int f in flags)
 		{
 			SaveData.SetFlag(FlagType.Global, f, true);

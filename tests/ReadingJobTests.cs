@@ -140,8 +140,6 @@ public class ReadingJobTests
 		// Saved data with Extras open (flag 71) and the first chart title read.
 		Action<string> saved = dir =>
 		{
-			GameDriver.ResetGameStatics();
-			Application.persistentDataPath = dir;
 			SaveData.convertSaveData();
 			SaveData.SetFlag(FlagType.Global, 71, true);
 			SaveData.PutLabel(StrList.getChartTitle(0), 1);
@@ -224,8 +222,6 @@ public class ReadingJobTests
 		// Saved data: the first two messages (MesSta on lines 7 and 14) read, the button-hide option on.
 		Action<string> read = dir =>
 		{
-			GameDriver.ResetGameStatics();
-			Application.persistentDataPath = dir;
 			SaveData.Common.ButtonHide = true;
 			SaveData.convertSaveData();
 			SaveData.Read(StrList.getScriptFolder() + "/scenario01_start", 7);
