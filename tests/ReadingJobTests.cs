@@ -111,6 +111,8 @@ public class ReadingJobTests
 		using (var game = new GameDriver())
 		{
 			game.ToTitle();
+			AudioSource music = GameObject.Find("SoundController/BGMSource").GetComponent<AudioSource>();
+			Assert.True(music.isPlaying && music.clip.name == "bgm17");
 			Assert.True(game.Has("tb03_gray"));
 			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Button>(), b => b.ImageName == "tb03_off");
 			// The hidden corner button shows the FPS display, then hides it.
