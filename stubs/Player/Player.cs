@@ -143,6 +143,17 @@ public static class Player
 			{
 				SpriteBase sprite = r.GetComponent<SpriteBase>();
 				string image = sprite != null && sprite.ImageName != null ? sprite.ImageName : r.gameObject.name;
+				// A button that shows its pressed or another normal picture names that one.
+				Button button = sprite as Button;
+				Sprite picture = ((SpriteRenderer)r).sprite;
+				if (button != null && picture == button.PressedImage && button.PressedImageName != null)
+				{
+					image = button.PressedImageName;
+				}
+				else if (button != null && picture == button.NormalImage && button.NormalImageName != null)
+				{
+					image = button.NormalImageName;
+				}
 				Console.WriteLine("sprite " + image + (image != r.gameObject.name ? " (" + r.gameObject.name + ")" : string.Empty) + " " + rect);
 			}
 		}
