@@ -6,19 +6,6 @@ using Xunit;
 
 public class ExtraJobTests
 {
-	// Writes common.json with these global flags set, through SaveData as the game writes it.
-	static Action<string> Flags(params int[] flags) => dir =>
-	{
-		SaveData.convertSaveData();
-		foreach (int f in flags)
-		{
-			SaveData.SetFlag(FlagType.Global, f, true);
-		}
-		SaveData.SaveCommon();
-	};
-
-	static string[] Lines(string name) => File.ReadAllText(Path.Combine(GameDriver.Src, "Resources", "script", name + ".txt")).Split("\r\n");
-
 	static Button[] Buttons(string image) => UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.ImageName == image).ToArray();
 
 	// Reads on as the player does: Enter, or a click on the first open choice, until the scene is reached.
@@ -43,7 +30,7 @@ public class ExtraJobTests
 	[Fact]
 	public void GalleryShowsUnlockedThumbnailsAndPictures()
 	{
-		using (var game = new GameDriver(Flags(160, 172)))
+		using (var game = new GameDriver(GameDriver.Saved(new[] { 160, 172 })))
 		{
 			game.ToTitle();
 			game.Click("tb04_off");
@@ -55,7 +42,7 @@ public class ExtraJobTests
 			Assert.Single(game.Sprites, s => s.StartsWith("thumb/"));
 			game.Click("thumb/albumTmb_01");
 			game.Wait(0.5f);
-			string picture = ViewController.BG_PATH[int.Parse(Lines("gallery")[0].Split(',')[1])];
+			string picture = ViewController.BG_PATH[int.Parse(GameDriver.Script("gallery")[0].Split(',')[1])];
 			Assert.True(game.Has(picture));
 			game.Click(game.Button(picture));
 			game.Wait(0.5f);
@@ -73,7 +60,7 @@ public class ExtraJobTests
 	[Fact]
 	public void KeyListShowsOwnedKeysOnly()
 	{
-		using (var game = new GameDriver(Flags(1)))
+		using (var game = new GameDriver(GameDriver.Saved(new[] { 1 })))
 		{
 			game.NewGame();
 			game.Wait(1);
@@ -81,7 +68,7 @@ public class ExtraJobTests
 			game.Wait(0.5f);
 			game.Click("menu_b01_off");
 			game.WaitScene("KeylistScene");
-			string[][] keys = Lines("keylist").Select(l => l.Split(',')).ToArray();
+			string[][] keys = GameDriver.Script("keylist").Select(l => l.Split(',')).ToArray();
 			Assert.Contains(keys[0][1], game.Texts);
 			Assert.DoesNotContain(keys[1][1], game.Texts);
 			Assert.Equal(19, game.Sprites.Count(s => s == "select_e01"));
@@ -107,7 +94,7 @@ public class ExtraJobTests
 			game.Click("menu_b02_off");
 			game.WaitScene("SummaryScene");
 			Assert.Equal(12, Buttons("ctb_n_off").Length);
-			string[][] rows = Lines("arasuji").Select(l => l.Split(',')).Where(r => r.Length > 9).ToArray();
+			string[][] rows = GameDriver.Script("arasuji").Select(l => l.Split(',')).Where(r => r.Length > 9).ToArray();
 			Assert.Equal(rows.Count(r => r[1] == "1"), game.Sprites.Count(s => s == "chart_box_off"));
 			Assert.True(game.Has("ch_ic_" + rows[0][3]) && game.Has("ch_lg_" + rows[0][9].Split(':')[0]));
 			game.Click(Buttons("ctb_n_off")[2]);
@@ -126,7 +113,7 @@ public class ExtraJobTests
 		{
 			game.NewGame();
 			ReadTo(game, "EndingScene");
-			string first = Lines("credit")[1].Substring(2);
+			string first = GameDriver.Script("credit")[1].Substring(2);
 			TextMesh line = UnityEngine.Object.FindObjectsOfType<TextMesh>().First(t => t.text == first);
 			Assert.Equal(Color.red, line.color);
 			float y = line.transform.position.y;
@@ -151,7 +138,7 @@ public class ExtraJobTests
 		{
 			game.NewGame();
 			ReadTo(game, "BonusScene");
-			string[] lines = Lines("bonus29");
+			string[] lines = GameDriver.Script("bonus29");
 			TextMesh line = UnityEngine.Object.FindObjectsOfType<TextMesh>().First(t => t.text == lines[2]);
 			float y = line.transform.position.y;
 			game.Key(KeyCode.Return);
@@ -159,7 +146,7 @@ public class ExtraJobTests
 			Assert.Equal("BonusScene", game.Scene);
 			Assert.InRange(line.transform.position.y - y, 90, 110);
 			game.WaitScene("MainScene", 5);
-			string last = Lines("scenario01_start").Last(l => l.Length > 0 && l[0] != '#');
+			string last = GameDriver.Script("scenario01_start").Last(l => l.Length > 0 && l[0] != '#');
 			Assert.True(game.WaitFor(() => game.Texts.Any(t => t.Contains(last)), 3));
 		}
 	}
@@ -213,7 +200,7 @@ public class ExtraJobTests
 				string all = string.Concat(kanji);
 				Assert.All(kanji, l => Assert.True(l.Length <= 20));
 				Assert.Equal(all.Length, all.Distinct().Count());
-				Assert.All(Lines("scenario01_start")[8].Where(c => c > '~'), c => Assert.Contains(c, all));
+				Assert.All(GameDriver.Script("scenario01_start")[8].Where(c => c > '~'), c => Assert.Contains(c, all));
 				Assert.DoesNotContain('#', all);
 
 				string b64 = null;

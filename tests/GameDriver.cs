@@ -96,6 +96,24 @@ public sealed class GameDriver : IDisposable
 
 	public static string Src => Player.FindSrc();
 
+	/// <summary>The lines of a Japanese data or scenario file under src/Resources/script.</summary>
+	public static string[] Script(string name) => File.ReadAllLines(Path.Combine(Src, "Resources", "script", name + ".txt"));
+
+	/// <summary>Saved data as SaveData itself writes it: these global flags set, these labels read.</summary>
+	public static Action<string> Saved(int[] flags, params string[] labels) => dir =>
+	{
+		SaveData.convertSaveData();
+		foreach (int f in flags)
+		{
+			SaveData.SetFlag(FlagType.Global, f, true);
+		}
+		foreach (string l in labels)
+		{
+			SaveData.PutLabel(l, 1);
+		}
+		SaveData.SaveCommon();
+	};
+
 	public string Scene => SceneManager.GetActiveScene().name;
 
 	public void Wait(float seconds) => Simulation.Run(seconds);

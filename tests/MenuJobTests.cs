@@ -8,8 +8,6 @@ using Xunit;
 // Jobs 8–14: in-game menu, scenario chart, save and load, options, licence pages, extras, end list.
 public class MenuJobTests
 {
-	static string[] Lines(string file) => File.ReadAllLines(Path.Combine(GameDriver.Src, "Resources", "script", file + ".txt"));
-
 	// Line breaks (written @n in the data) are left out of the comparison.
 	static string Flat(string s) => s.Replace("@n", "").Replace("\n", "");
 
@@ -23,28 +21,13 @@ public class MenuJobTests
 
 	static string Common(GameDriver game) => File.ReadAllText(Path.Combine(game.Data, "savedata", "common.json"));
 
-	// Saved data written by SaveData itself: the global flags and the labels read.
-	static Action<string> Saved(int[] flags, params string[] labels) => dir =>
-	{
-		foreach (int f in flags)
-		{
-			SaveData.SetFlag(FlagType.Global, f, true);
-		}
-		foreach (string l in labels)
-		{
-			SaveData.PutLabel(l, 1);
-		}
-		SaveData.convertSaveData();
-		SaveData.SaveCommon();
-	};
-
 	[Fact]
 	public void MenuClosesJumpsToTheChoiceAndGoesToTheTitle()
 	{
 		using (var game = new GameDriver())
 		{
 			game.NewGame();
-			string[] s = Lines("scenario01_start");
+			string[] s = GameDriver.Script("scenario01_start");
 			See(game, s[8]);
 			game.Key(KeyCode.Space);
 			game.Wait(0.5f);
@@ -78,9 +61,9 @@ public class MenuJobTests
 	[Fact]
 	public void ChartShowsReadChaptersNodesAndStartsAtANode()
 	{
-		string[] c0 = Lines("Clist00").Select(l => l.Split('\t')[1]).ToArray();
-		string c1 = Lines("Clist01")[0].Split('\t')[1];
-		using (var game = new GameDriver(Saved(new[] { 1, 71 }, c0[1], c0[2], c1)))
+		string[] c0 = GameDriver.Script("Clist00").Select(l => l.Split('\t')[1]).ToArray();
+		string c1 = GameDriver.Script("Clist01")[0].Split('\t')[1];
+		using (var game = new GameDriver(GameDriver.Saved(new[] { 1, 71 }, c0[1], c0[2], c1)))
 		{
 			game.NewGame();
 			game.Click("xb05_off");
@@ -107,7 +90,7 @@ public class MenuJobTests
 
 			game.Click(Pick("chrt_element01", b => b.transform.position.x));
 			game.WaitScene("MainScene");
-			See(game, Lines("scenario01_start")[48]);
+			See(game, GameDriver.Script("scenario01_start")[48]);
 		}
 	}
 
@@ -117,7 +100,7 @@ public class MenuJobTests
 		using (var game = new GameDriver())
 		{
 			game.NewGame();
-			string[] s = Lines("scenario01_start");
+			string[] s = GameDriver.Script("scenario01_start");
 			See(game, s[8]);
 			game.Wait(2);
 			game.Key(KeyCode.Return);
@@ -147,7 +130,7 @@ public class MenuJobTests
 			game.WaitScene("SaveLoadScene");
 			Assert.Equal(18 * 2, game.Texts.Count(t => t == "NO DATA"));
 			Assert.Contains(game.Texts, t => Regex.IsMatch(t, @"^\d{4}/\d{2}/\d{2} \d{2}:\d{2}$"));
-			string[] white = Lines("save_whitelist")[0].Split(',');
+			string[] white = GameDriver.Script("save_whitelist")[0].Split(',');
 			Assert.True(Shows(game, white[0]) && Shows(game, white[1]));
 			Assert.True(Shows(game, Regex.Replace(s[15], @"\s", "").Substring(0, 10)));
 			game.Click(Pick("c02_off", b => Math.Abs(b.InitialPos.y - 250)));
@@ -223,7 +206,7 @@ public class MenuJobTests
 	[Fact]
 	public void ExtrasShowABodyAndReadItsStory()
 	{
-		using (var game = new GameDriver(Saved(new[] { 71 })))
+		using (var game = new GameDriver(GameDriver.Saved(new[] { 71 })))
 		{
 			game.ToTitle();
 			Assert.False(game.Has("tb03_gray"));
@@ -237,7 +220,7 @@ public class MenuJobTests
 			See(game, StrList.getExtraBody(0));
 			game.Click("c03b_off");
 			game.WaitScene("MainScene");
-			See(game, Lines("extra01_haruchie")[3]);
+			See(game, GameDriver.Script("extra01_haruchie")[3]);
 		}
 	}
 
@@ -245,7 +228,7 @@ public class MenuJobTests
 	public void EndListShowsFlaggedEndsAndJumpsIntoGameover()
 	{
 		int[] flags = Enumerable.Range(27, 30).Concat(new[] { 150, 160 }).ToArray();
-		using (var game = new GameDriver(Saved(flags)))
+		using (var game = new GameDriver(GameDriver.Saved(flags)))
 		{
 			game.ToTitle();
 			game.Click("tb04_off");
@@ -258,7 +241,7 @@ public class MenuJobTests
 
 			game.Click(Pick("end_list_icon_off", b => b.InitialPos.x + b.InitialPos.y));
 			game.WaitScene("MainScene");
-			string[] g = Lines("gameover");
+			string[] g = GameDriver.Script("gameover");
 			See(game, g[Array.IndexOf(g, "#L(" + StrList.getEndlistLabel(0) + ")") + 2]);
 			for (int i = 0; i < 4 && game.Scene == "MainScene"; i++)
 			{

@@ -7,7 +7,7 @@ using Xunit;
 // Jobs 1–7 of JOBS.md: start, language, splash, title, reading, reading modes, backlog.
 public class ReadingJobTests
 {
-	static readonly string[] S = File.ReadAllText(Path.Combine(GameDriver.Src, "Resources", "script", "scenario01_start.txt")).Split("\r\n");
+	static readonly string[] S = GameDriver.Script("scenario01_start");
 
 	// The arguments of the script command on line i.
 	static string[] Args(int i) => S[i].Substring(S[i].IndexOf('(') + 1).TrimEnd(')').Split(',');
