@@ -440,7 +440,12 @@ public sealed class Game : MonoBehaviour
 		return (fontsize >= 20 || Screen.width > 1024) ? 64 : 16;
 	}
 
-	public static GameObject NewText(float x, float y, int priority, string str, int fontsize, Rect inRect = default(Rect), Color color = default(Color), TextAlign align = TextAlign.Center)
+	public static GameObject NewText(float x, float y, int priority, string str, int fontsize)
+	{
+		return NewText(x, y, priority, str, fontsize, default(Rect), default(Color), TextAlign.None);
+	}
+
+	public static GameObject NewText(float x, float y, int priority, string str, int fontsize, Rect inRect, Color color = default(Color), TextAlign align = TextAlign.Center)
 	{
 		lastChar = str;
 		str = str.Replace("@n", "\n");
