@@ -13,6 +13,12 @@ public class MenuUI : MonoBehaviour
 	public void Create(MainScene main)
 	{
 		this.main = main;
+		// A nearly clear screen-sized button under the menu, as Dialog has, keeps taps on the menu
+		// from the story's buttons beneath it.
+		Button black = Game.NewButton(0, 0, "black", 590);
+		black.Scale(new Vector3(80, 45));
+		black.gameObject.SetAlpha(0.01f);
+		black.transform.parent = transform;
 		Game.NewSprite(0, 0, "menu_window", 600).transform.parent = transform;
 		Action[] actions =
 		{
