@@ -133,7 +133,7 @@ public static class Player
 		foreach (Renderer r in shown)
 		{
 			Bounds b = r.bounds;
-			string rect = string.Format(CultureInfo.InvariantCulture, "[{0:0},{1:0} {2:0}x{3:0}]", b.min.x + 640f, 360f - b.max.y, b.size.x, b.size.y);
+			string rect = string.Format(CultureInfo.InvariantCulture, "[{0:0.#},{1:0.#} {2:0.#}x{3:0.#}]", Place(b.min.x + 640f, b.size.x), Place(360f - b.max.y, b.size.y), b.size.x, b.size.y);
 			TextMesh text = r.GetComponent<TextMesh>();
 			if (text != null)
 			{
@@ -161,6 +161,14 @@ public static class Player
 		{
 			Console.WriteLine("gui label \"" + label + "\"");
 		}
+	}
+
+	// A corner that a click at the printed numbers hits: the nearest whole number where it lies in
+	// the rectangle, else the corner rounded up to a tenth.
+	static double Place(float min, float size)
+	{
+		double whole = Math.Floor(min + 0.5);
+		return whole >= min - 0.001 && whole <= min + size ? whole : Math.Ceiling(Math.Round(min * 10.0, 2)) / 10;
 	}
 
 	static float Alpha(Renderer r)
