@@ -188,12 +188,6 @@ public class ExtraJobTests
 			using (var game = new GameDriver())
 			{
 				game.ToTitle();
-				game.Click(50, 50);
-				game.Wait(0.5f);
-				Assert.Matches(@"^[0-9.]+ ms \([0-9]+ fps\)$", Assert.Single(Simulation.GuiLabels));
-				game.Click(50, 50);
-				game.Wait(0.5f);
-				Assert.Empty(Simulation.GuiLabels);
 
 				Script.KanjiScript();
 				string[] kanji = File.ReadAllText(Path.Combine(game.Data, "kanji.txt")).Split('\n').Where(l => !l.StartsWith("#Mes")).ToArray();

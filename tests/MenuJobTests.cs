@@ -32,6 +32,13 @@ public class MenuJobTests
 			game.Key(KeyCode.Space);
 			game.Wait(0.5f);
 			Assert.True(game.Has("menu_window"));
+			// A tap on the open menu over the chart, log, auto and skip buttons reaches none of them.
+			foreach (float x in new[] { 456, 674, 892, 1110 })
+			{
+				game.Click(x, 660);
+			}
+			game.Wait(0.5f);
+			Assert.True(game.Scene == "MainScene" && game.Has("menu_window"));
 			game.Key(KeyCode.Escape);
 			game.Wait(0.5f);
 			Assert.False(game.Has("menu_window"));
@@ -90,7 +97,7 @@ public class MenuJobTests
 
 			game.Click(Pick("chrt_element01", b => b.transform.position.x));
 			game.WaitScene("MainScene");
-			See(game, GameDriver.Script("scenario01_start")[48]);
+			See(game, GameDriver.Script("scenario01_start")[50]);
 		}
 	}
 
@@ -101,10 +108,16 @@ public class MenuJobTests
 		{
 			game.NewGame();
 			string[] s = GameDriver.Script("scenario01_start");
-			See(game, s[8]);
-			game.Wait(2);
-			game.Key(KeyCode.Return);
-			See(game, s[15]);
+			foreach (int i in new[] { 8, 15, 20, 30 })
+			{
+				See(game, s[i]);
+				game.Wait(2);
+				game.Key(KeyCode.Return);
+			}
+			game.Wait(1);
+			// The second choice, whose bar stands lower: the save is made inside its branch.
+			game.Click(Pick("select_bar_off", b => b.transform.position.y));
+			See(game, s[44]);
 			game.Wait(2);
 			game.Click("xb05_off");
 			game.WaitScene("ChartSelectScene");
@@ -123,7 +136,7 @@ public class MenuJobTests
 			game.Click("b01_off");
 			game.WaitScene("MainScene");
 			game.Key(KeyCode.Return);
-			See(game, s[20]);
+			See(game, s[55]);
 			game.Click("xb05_off");
 			game.WaitScene("ChartSelectScene");
 			game.Click("b_load_off");
@@ -132,14 +145,18 @@ public class MenuJobTests
 			Assert.Contains(game.Texts, t => Regex.IsMatch(t, @"^\d{4}/\d{2}/\d{2} \d{2}:\d{2}$"));
 			string[] white = GameDriver.Script("save_whitelist")[0].Split(',');
 			Assert.True(Shows(game, white[0]) && Shows(game, white[1]));
-			Assert.True(Shows(game, Regex.Replace(s[15], @"\s", "").Substring(0, 10)));
+			Assert.True(Shows(game, Regex.Replace(s[44], @"\s", "").Substring(0, 10)));
 			game.Click(Pick("c02_off", b => Math.Abs(b.InitialPos.y - 250)));
 			game.Wait(0.5f);
 			See(game, StrList.getStr(28));
 			game.Click("b02a_off");
 			game.WaitScene("MainScene");
-			See(game, s[15]);
-			Assert.False(Shows(game, s[20]));
+			See(game, s[44]);
+			Assert.False(Shows(game, s[55]));
+			// The story goes on down the same branch.
+			game.Wait(2);
+			game.Key(KeyCode.Return);
+			See(game, s[55]);
 		}
 	}
 

@@ -118,7 +118,7 @@ public class ReadingJobTests
 			// The hidden corner button shows the FPS display, then hides it.
 			game.Click(50, 50);
 			game.Wait(0.1f);
-			Assert.Contains(Simulation.GuiLabels, l => l.Contains("fps"));
+			Assert.Matches(@"^[0-9.]+ ms \([0-9]+ fps\)$", Assert.Single(Simulation.GuiLabels));
 			game.Click(50, 50);
 			game.Wait(0.1f);
 			Assert.Empty(Simulation.GuiLabels);
@@ -213,7 +213,7 @@ public class ReadingJobTests
 			// The label passed on the way makes the next message autosave to slot 20.
 			Enter(game);
 			game.Wait(1f);
-			Assert.Equal(S[48] + "\n", Shown());
+			Assert.Equal(S[50] + "\n", Shown());
 			Assert.True(File.Exists(Path.Combine(game.Data, "savedata", "save20.json")));
 		}
 	}
@@ -275,6 +275,8 @@ public class ReadingJobTests
 			// The messages read so far, with the speaker's name, and a replay button for the voiced one.
 			TextMesh first = UnityEngine.Object.FindObjectsOfType<TextMesh>().First(t => t.text == S[8] + "\n" + S[9]);
 			Assert.Contains(Args(28)[0] + "\n" + S[30], game.Texts);
+			// Each line starts at x 400 of the layout.
+			Assert.Equal(400f, first.GetComponent<Renderer>().bounds.min.x + 640f, 1);
 			SoundController sound = GameObject.Find("SoundController").GetComponent<SoundController>();
 			Assert.False(sound.VoicePlayer.isPlaying);
 			game.Click("log_vo_off");
