@@ -220,9 +220,9 @@ public class KeyInput : MonoBehaviour {
 	{
 		switch (phase) {
 		case KeyPhase.Press:return Input.GetKeyDown(KeyCode.Joystick1Button5)||Input.GetKeyDown(KeyCode.RightControl)||Input.GetKeyDown(KeyCode.LeftControl)||Input.GetButtonDown("R1");
-		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button5)||Input.GetKeyDown(KeyCode.RightControl)||Input.GetKeyUp(KeyCode.LeftControl)||Input.GetButtonUp("R1");
+		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button5)||Input.GetKeyUp(KeyCode.RightControl)||Input.GetKeyUp(KeyCode.LeftControl)||Input.GetButtonUp("R1");
 		}
-		return Input.GetKey(KeyCode.Joystick1Button5)||Input.GetKeyDown(KeyCode.RightControl)||Input.GetKey(KeyCode.LeftControl)||Input.GetButton("R1");
+		return Input.GetKey(KeyCode.Joystick1Button5)||Input.GetKey(KeyCode.RightControl)||Input.GetKey(KeyCode.LeftControl)||Input.GetButton("R1");
 	}
 	public static bool Submit(KeyPhase phase = KeyPhase.Default)
 	{
@@ -236,25 +236,25 @@ public class KeyInput : MonoBehaviour {
 	{
 		switch (phase) {
 		case KeyPhase.Press:return Input.GetKeyDown(KeyCode.Joystick1Button1)||Input.GetKeyDown(KeyCode.Escape)||Input.GetButtonDown("Cancel");
-		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button1)||Input.GetKeyUp(KeyCode.Escape)||Input.GetButtonDown("Cancel");
+		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button1)||Input.GetKeyUp(KeyCode.Escape)||Input.GetButtonUp("Cancel");
 		}
-		return Input.GetKey(KeyCode.Joystick1Button1)||Input.GetKey(KeyCode.Escape)||Input.GetButtonDown("Cancel");
+		return Input.GetKey(KeyCode.Joystick1Button1)||Input.GetKey(KeyCode.Escape)||Input.GetButton("Cancel");
 	}
 	bool Menu(KeyPhase phase = KeyPhase.Default)
 	{
 		switch (phase) {
 		case KeyPhase.Press:return Input.GetKeyDown(KeyCode.Joystick1Button3)||Input.GetKeyDown(KeyCode.Space)||Input.GetButtonDown("Menu");
-		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button3)||Input.GetKeyUp(KeyCode.Space)||Input.GetButtonDown("Menu");
+		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button3)||Input.GetKeyUp(KeyCode.Space)||Input.GetButtonUp("Menu");
 		}
-		return Input.GetKey(KeyCode.Joystick1Button3)||Input.GetKey(KeyCode.Space)||Input.GetButtonDown("Menu");
+		return Input.GetKey(KeyCode.Joystick1Button3)||Input.GetKey(KeyCode.Space)||Input.GetButton("Menu");
 	}
 	bool Option(KeyPhase phase = KeyPhase.Default)
 	{
 		switch (phase) {
 		case KeyPhase.Press:return Input.GetKeyDown(KeyCode.Joystick1Button2)||Input.GetKeyDown(KeyCode.LeftShift)||Input.GetKeyDown(KeyCode.RightShift)||Input.GetButtonDown("Option");
-		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button2)||Input.GetKeyUp(KeyCode.LeftShift)||Input.GetKeyUp(KeyCode.RightShift)||Input.GetButtonDown("Option");
+		case KeyPhase.Release:return Input.GetKeyUp(KeyCode.Joystick1Button2)||Input.GetKeyUp(KeyCode.LeftShift)||Input.GetKeyUp(KeyCode.RightShift)||Input.GetButtonUp("Option");
 		}
-		return Input.GetKey(KeyCode.Joystick1Button2)||Input.GetKey(KeyCode.LeftShift)||Input.GetKey(KeyCode.RightShift)||Input.GetButtonDown("Option");
+		return Input.GetKey(KeyCode.Joystick1Button2)||Input.GetKey(KeyCode.LeftShift)||Input.GetKey(KeyCode.RightShift)||Input.GetButton("Option");
 	}
 
 
@@ -504,7 +504,7 @@ public class KeyInput : MonoBehaviour {
 				if (angle > 45 && angle <= 135) {
 					dir = Direction.Up;
 				}
-				if ((angle > 135 && angle <= 180) || (angle <= -180 && angle < -135)) {
+				if ((angle > 135 && angle <= 180) || (angle >= -180 && angle < -135)) {
 					dir = Direction.Left;
 				}
 				if (angle > -135 && angle <= -45) {
@@ -616,8 +616,8 @@ public class KeyInput : MonoBehaviour {
 	private RaycastHit2D[] RaycastHitAll(){
 		var result = Physics2D.RaycastAll (Camera.main.ScreenToWorldPoint (Input.mousePosition), Vector2.zero);
 
-		// This sort orders by sorting layer ID ascending, then sortingOrder descending, then lower
-		// Z first. Pairs without a Renderer, or on the same object, compare as equal.
+		// This sort orders by sorting layer value descending, then sortingOrder descending, then
+		// lower Z first. Pairs without a Renderer, or on the same object, compare as equal.
 		Array.Sort (result,(RaycastHit2D x,RaycastHit2D y)=>
 			{
 				var xR=x.collider.GetComponent<Renderer>();
@@ -625,7 +625,7 @@ public class KeyInput : MonoBehaviour {
 				if(xR==null||yR==null||x.collider.gameObject==y.collider.gameObject)return 0;
 
 				// スプライトのレイヤーを比較
-				if(xR.sortingLayerID!=yR.sortingLayerID)return xR.sortingLayerID - yR.sortingLayerID;
+				if(xR.sortingLayerID!=yR.sortingLayerID)return SortingLayer.GetLayerValueFromID(yR.sortingLayerID) - SortingLayer.GetLayerValueFromID(xR.sortingLayerID);
 
 				// ソーティングレイヤーの数値を比較
 				if(xR.sortingOrder!=yR.sortingOrder)return yR.sortingOrder - xR.sortingOrder;

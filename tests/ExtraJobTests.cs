@@ -54,6 +54,10 @@ public class ExtraJobTests
 			game.Click(Buttons("p02")[0]);
 			game.Wait(0.5f);
 			Assert.True(game.Has("thumb/albumTmb_01"));
+			// A flick to the left and a little down turns to the next page.
+			game.Swipe(900, 300, 600, 400);
+			game.Wait(0.5f);
+			Assert.True(game.Has("thumb/albumTmb_13"));
 		}
 	}
 

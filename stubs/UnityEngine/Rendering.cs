@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: renderers, text meshes, sprites, textures, cameras and the screen, kept as data (nothing is drawn).
+// Stand-in for the Unity engine: renderers, sorting layers, text meshes, sprites, textures, cameras and the screen, kept as data (nothing is drawn).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +46,11 @@ public class Renderer : Component {
 		}
 		return new Bounds((lo + hi) * 0.5f, hi - lo);
 	}
+}
+
+// The layers are drawn in the order of their IDs here, so a layer's value is its ID.
+public struct SortingLayer {
+	public static int GetLayerValueFromID(int id) => id;
 }
 
 public class SpriteRenderer : Renderer {
