@@ -12,9 +12,9 @@ public class LicenseScene : SceneBase
 
     public override void SceneStart()
     {
-        if (GameInitialize.Lang == GameInitialize.Language.ja)
+        if (GameInitialize.Lang == GameInitialize.Language.ZH)
         {
-            // Japanese uses the ZH-prefixed image set, and every other language uses the
+            // Chinese uses the ZH-prefixed image set, and every other language uses the
             // unprefixed set.
             imgList = new[]
             {

@@ -59,7 +59,7 @@ public class Scroll: MonoBehaviour {
 			velocity = Vector2.zero;
 		}
 		if (velocity != Vector2.zero) {
-			DoScroll(new Vector3());
+			key.OnScroll(Vector2.zero, velocity);
 		}
 		foreach (Touch t in Input.touches) {
 			//慣性処理発生
@@ -132,7 +132,7 @@ public class Scroll: MonoBehaviour {
 		velocity = Vector2.zero;
 		Debug.Log("Center"+center);
 	}
-	public void SetScrollBounds(float yMin, float yMax, float xMin = float.MaxValue, float xMax = float.MinValue) {
+	public void SetScrollBounds(float yMin, float yMax, float xMin = float.MinValue, float xMax = float.MaxValue) {
 		this.yMin = yMin;
 		this.yMax = yMax;
 		this.xMax = xMax;
@@ -171,7 +171,7 @@ public class Scroll: MonoBehaviour {
 		yMin = 0 - margin.y;
 		yMax = Mathf.Max(maxY - minY - inRect.height,0) +margin.height;
 		//できるだけものがちょっとでも見えるように端ではかくしてる
-		xMin = Mathf.Max(maxX - minX - inRect.width,0) - margin.x  ;
+		xMin = -Mathf.Max(maxX - minX - inRect.width,0) - margin.x  ;
 		xMax = margin.width;
 		scrollX = 0;
 		scrollY = 0;
@@ -182,6 +182,7 @@ public class Scroll: MonoBehaviour {
 		Destroy(ScrollObject);
 		ScrollObject = new GameObject();
 		ScrollObject.name = "Scroll";
+		ScrollObject.transform.parent = gameObject.transform;
 		scrollX = 0;
 		scrollY = 0;
 

@@ -199,13 +199,18 @@ public class MenuJobTests
 			game.ToTitle();
 			game.Click("tb02_off");
 			game.WaitScene("OptionScene");
+			// To the Sound page and back: the System page's rows are made anew.
+			game.Key(KeyCode.LeftControl);
+			game.Key(KeyCode.LeftAlt);
 			for (int i = 0; i < 15; i++)
 			{
 				game.Key(KeyCode.DownArrow);
 			}
 			game.Key(KeyCode.Return);
 			game.WaitScene("LicenseScene");
-			string p = "ZH/license/steam/p";
+			// The options stay hidden under the licence pages, Japanese ones unprefixed.
+			Assert.False(game.Has("opt_sys_l03"));
+			string p = "license/steam/p";
 			game.Key(KeyCode.LeftArrow);
 			Assert.True(game.Has(p + "01"));
 			for (int i = 0; i < 17; i++)

@@ -412,6 +412,25 @@ public class RuleTests
 				s.Enabled = false;
 				s.DoScroll(new Vector3(0, 100));
 				Assert.Equal(30f, s.scrollY, 3);
+				s.Enabled = true;
+				s.scrollSpeed = 1;
+				// No x bounds given: x is left free.
+				s.SetScrollBounds(0, 100);
+				s.DoScroll(new Vector3(30, 0));
+				Assert.Equal(-30f, s.scrollX, 3);
+				// Content twice as wide as the view scrolls left by the difference.
+				SpriteBase wide = Game.NewSprite(0, 0, "white", 0);
+				wide.Scale(new Vector3(80, 1, 1));
+				s.Add(wide);
+				s.SetAutoBounds(new Rect(0, 0, 640, 720));
+				s.DoScroll(new Vector3(1000, 0));
+				Assert.Equal(-640f, s.scrollX, 1);
+				// A fast swipe keeps the content moving after the finger lifts.
+				s.SetScrollBounds(-10000, 10000);
+				game.Swipe(640, 600, 640, 300);
+				float y = s.scrollY;
+				game.Wait(1);
+				Assert.True(s.scrollY > y + 50, y + " -> " + s.scrollY);
 			}
 		}
 
