@@ -168,12 +168,14 @@ public class SaveData {
 		byte[] bs = Encoding.UTF8.GetBytes(json);
 
 		BF bf = new BF();
-		FileStream file = File.Create(
-			GameInitialize.getDataDirectory() + "/" + "common.json");
-		bf.Serialize(file, json);
-		file.Close();
-
-		KeyInput.AllLock = false;
+		try {
+			using FileStream file = File.Create(
+				GameInitialize.getDataDirectory() + "/" + "common.json");
+			bf.Serialize(file, json);
+			file.Close();
+		} finally {
+			KeyInput.AllLock = false;
+		}
 		if (callback != null) {
 			callback();
 		}
@@ -196,7 +198,7 @@ public class SaveData {
 		Debug.Log("LoadCommon");
 		BF bf = new BF();
 		bf.Binder = new StringOnlyBinder();
-		FileStream file = File.Open(
+		using FileStream file = File.Open(
 			GameInitialize.getDataDirectory() + "/" + "common.json", FileMode.Open);
 		if (file.Length == 0) {
 			file.Close();
@@ -255,7 +257,7 @@ public class SaveData {
 		string fname = GameInitialize.getDataDirectory()+ 
 			"/save" + slot + ".json";
 		BF bf = new BF();
-		FileStream file = File.Create(fname);
+		using FileStream file = File.Create(fname);
 		bf.Serialize(file, json);
 		file.Close();
 
@@ -299,7 +301,7 @@ public class SaveData {
 			return;
 		}
 
-		FileStream file = File.Open(fname, FileMode.Open);
+		using FileStream file = File.Open(fname, FileMode.Open);
 		if (file.Length == 0) {
 			file.Close();
 			return;

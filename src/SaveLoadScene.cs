@@ -301,9 +301,9 @@ public class SaveLoadScene : SceneBase
                 nextlable = StrList.getStr(3);
             }
 
-            // TryGetValue leaves next null when the label is missing, which triggers the fallback
-            // below.
-            ChartSelectScene.SaveWhiteList.TryGetValue(meta.LastSaveLabelMeta, out next);
+            // TryGetValue leaves next null when the label is missing or null, which triggers the
+            // fallback below.
+            ChartSelectScene.SaveWhiteList.TryGetValue(meta.LastSaveLabelMeta ?? string.Empty, out next);
             if (next == null)
             {
                 next = StrList.getStr(2);

@@ -81,6 +81,12 @@ public class RuleTests
 				Assert.Equal(StrList.getStr(2), SaveData.Common.SlotMeta[4].LastSaveLabelMeta);
 				Assert.True(SaveData.IsActive(4) && SaveData.IsActive(SaveData.SLOT_SYSTEM_SAVE));
 				Assert.False(SaveData.IsActive(5));
+				// A common file that cannot be written leaves no input locked.
+				string common = Path.Combine(GameInitialize.getDataDirectory(), "common.json");
+				File.Delete(common);
+				Directory.CreateDirectory(common);
+				Assert.ThrowsAny<Exception>(() => SaveData.SaveCommon());
+				Assert.False(KeyInput.AllLock);
 			}
 			finally
 			{
