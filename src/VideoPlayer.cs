@@ -163,14 +163,14 @@ public class VideoPlayer : MonoBehaviour {
 
 		}
 		
-		// onEnd is cleared after it runs so that it fires once. The lock is still held at that
-		// point, so a PlayVideo call made from inside onEnd returns null.
+		// The lock is released before onEnd runs, so onEnd may start the next movie, and a throw
+		// from onEnd leaves no lock behind. onEnd is cleared after it runs so that it fires once.
+		playLock = false;
+		
 		if (onEnd != null) {
 			onEnd();
 			onEnd = null;
 		}
-		
-		playLock = false;
 		
 		// 不要アセットを削除(巨大なので一応)
 		Resources.UnloadUnusedAssets();

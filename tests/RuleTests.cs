@@ -171,6 +171,23 @@ public class RuleTests
 		}
 
 		[Fact]
+		public void AMovieRightAfterAnotherPlaysToo()
+		{
+			using (var game = new GameDriver())
+			{
+				MainScene m = game.NewGame();
+				game.Wait(1);
+				Run(m, "#Movie(LOOP)", "#Movie(LOOP)", "#MesSta()", "After", "#MesEnd()");
+				game.Wait(1.5f);
+				game.Click(640, 360);
+				game.Wait(1.5f);
+				Assert.NotNull(GameObject.Find("VideoPlayer"));
+				game.Click(640, 360);
+				Assert.True(game.WaitFor(() => game.Texts.Contains("After\n"), 5f), string.Join(" | ", game.Texts));
+			}
+		}
+
+		[Fact]
 		public void SelectLimitedBadgesLocksAndPick()
 		{
 			using (var game = new GameDriver())
