@@ -579,7 +579,7 @@ public class MainScene : SceneBase
 
                 // Index still points at the last line that ran, so it is moved forward before
                 // reading. Load and DoChapterSkip step Index back by one for this reason.
-                if (script.Data.Count > Index)
+                if (script.Data.Count > Index + 1)
                 {
                     Index++;
                     // Saving is blocked between lines. Only the commands that stop for input set
@@ -598,25 +598,25 @@ public class MainScene : SceneBase
             int charaColor = 0;
             Color[] charaColors = new Color[]
             {
-                new Color(255, 255, 255),
-                new Color(223, 162,   3),
-                new Color(188, 255,  71),
-                new Color(249, 225,  62),
-                new Color(169, 246, 238),
-                new Color(235, 198, 209),
-                new Color(103, 160, 177),
-                new Color(198, 178, 177),
-                new Color(191, 162, 225),
-                new Color(254, 105, 180),
-                new Color(251, 111,  92),
-                new Color(255,   0,   0)
+                new Color32(255, 255, 255, 255),
+                new Color32(223, 162,   3, 255),
+                new Color32(188, 255,  71, 255),
+                new Color32(249, 225,  62, 255),
+                new Color32(169, 246, 238, 255),
+                new Color32(235, 198, 209, 255),
+                new Color32(103, 160, 177, 255),
+                new Color32(198, 178, 177, 255),
+                new Color32(191, 162, 225, 255),
+                new Color32(254, 105, 180, 255),
+                new Color32(251, 111,  92, 255),
+                new Color32(255,   0,   0, 255)
             };
             Color[] faceColors = new Color[]
             {
-                new Color(255, 255, 255),
-                new Color(255,   0,   0),
-                new Color(  0, 255, 255),
-                new Color(128, 128, 128)
+                new Color32(255, 255, 255, 255),
+                new Color32(255,   0,   0, 255),
+                new Color32(  0, 255, 255, 255),
+                new Color32(128, 128, 128, 255)
             };
 
             // Runs script lines one after another until a command that waits for the player
@@ -1206,7 +1206,7 @@ public class MainScene : SceneBase
                         // entries that happens only if the table ever holds such a value.
                         if (charaNameColor == default(Color))
                         {
-                            charaNameColor = new Color(88, 255, 88);
+                            charaNameColor = new Color32(88, 255, 88, 255);
                         }
                         if (charaName != String.Empty)
                         {

@@ -184,6 +184,8 @@ public class ReadingJobTests
 			Assert.InRange(Shown().Length - part.Length, 9, 11);
 			Enter(game);
 			Assert.Equal(first, Shown());
+			// MesColor(0): the table's white, in channels of 0 to 1.
+			Assert.Equal(Color.white, GameObject.Find("MainScene/Message").GetComponentsInChildren<TextMesh>(true)[0].color);
 			Enter(game);
 			Assert.Contains(Args(13)[0], game.Texts);
 			foreach (string image in new[] { "chara/c01", "chara/c01_brow_0", "chara/c01_eye_0", "chara/c01_mouth_0" })

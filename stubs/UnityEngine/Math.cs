@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: vectors, quaternions, Mathf, Color, Rect, Bounds.
+// Stand-in for the Unity engine: vectors, quaternions, Mathf, Color, Color32, Rect, Bounds.
 using System;
 
 namespace UnityEngine {
@@ -108,6 +108,13 @@ public struct Color {
 	public override bool Equals(object o) => o is Color c && this == c;
 	public override int GetHashCode() => HashCode.Combine(r, g, b, a);
 	public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+}
+
+// Channels in bytes, 0 to 255; becomes a Color of 0 to 1.
+public struct Color32 {
+	public byte r, g, b, a;
+	public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+	public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 }
 
 public struct Rect {
