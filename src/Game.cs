@@ -703,9 +703,8 @@ public sealed class Game : MonoBehaviour
 					Scene activeScene = SceneManager.GetActiveScene();
 					AsyncOperation op = SceneManager.UnloadSceneAsync(activeScene);
 					// Unity's WaitWhile resumes once the predicate turns false, so the callback
-					// runs after the first frame where isDone is false, not strictly after the
-					// unload finishes.
-					Mono.StartCoroutine(WaitWhile(() => op.isDone, delegate
+					// runs once the unload has finished.
+					Mono.StartCoroutine(WaitWhile(() => !op.isDone, delegate
 					{
 						SceneManager.SetActiveScene(FindBelongScene(gameObject3));
 						component.SceneActivate();

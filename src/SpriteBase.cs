@@ -60,7 +60,7 @@ public class SpriteBase : MonoBehaviour
 			return;
 		}
 		// TimingArray holds a tick length per sprite; the cycle length is their sum, and the first
-		// sprite whose running total reaches the position in the cycle is shown.
+		// sprite whose running total passes the position in the cycle is shown.
 		if (TimingArray != null && TimingArray.Length > 0)
 		{
 			int num = 0;
@@ -73,7 +73,7 @@ public class SpriteBase : MonoBehaviour
 			for (num3 = 0; num3 < TimingArray.Length; num3++)
 			{
 				num2 += TimingArray[num3];
-				if (CurrentFrame % num <= num2)
+				if (CurrentFrame % num < num2)
 				{
 					break;
 				}
