@@ -115,7 +115,7 @@ public class SummaryScene : SceneBase
     void CreateChart(int chapter)
     {
         scroll.Clear();
-        // A chapter with no rows keeps the old boxes but the scroll list has already been cleared.
+        // Clear destroys the old container and the boxes in it, so a chapter with no rows shows none.
         if (!ScriptLines.ContainsKey(chapter))
         {
             return;
