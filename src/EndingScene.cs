@@ -39,7 +39,7 @@ public class EndingScene : SceneBase
 			button.OnClicked();
 		};
 		script.LoadFile(StrList.getScriptFolder() + "/credit");
-		int num = 0;
+		int row = 0;
 		foreach (string data in script.Data)
 		{
 			GameObject gameObject = null;
@@ -50,34 +50,34 @@ public class EndingScene : SceneBase
 					string text = data.Substring(2);
 					// The %r prefix is cut off and the line is drawn in red; rows are 64 units
 					// apart and start at y=960, below the screen.
-					gameObject = Game.NewText(0f, 960 + num * 64, 22, text, 32, new Rect(0f, 960 + num * 64, 1280f, 128f), Color.red, Game.TextAlign.Center);
+					gameObject = Game.NewText(0f, 960 + row * 64, 22, text, 32, new Rect(0f, 960 + row * 64, 1280f, 128f), Color.red, Game.TextAlign.Center);
 				}
 				else
 				{
-					gameObject = Game.NewText(0f, 960 + num * 64, 22, data, 32, new Rect(0f, 960 + num * 64, 1280f, 128f), Color.white, Game.TextAlign.Center);
+					gameObject = Game.NewText(0f, 960 + row * 64, 22, data, 32, new Rect(0f, 960 + row * 64, 1280f, 128f), Color.white, Game.TextAlign.Center);
 				}
 			}
 			if (gameObject != null)
 			{
 				MessageBuffer.Add(gameObject);
 			}
-			num++;
+			row++;
 		}
 		// Total height of the credits, used to tell when the last line has scrolled past.
-		lineLength = num * 64;
+		lineLength = row * 64;
 		base.SceneStart();
 	}
 
 	private void Update()
 	{
 		// Speed 4 moves 200 units per second and speed 16 moves 800.
-		float num = Time.deltaTime * 50f * (float)messageSpeed;
+		float step = Time.deltaTime * 50f * messageSpeed;
 		foreach (GameObject item in MessageBuffer)
 		{
-			item.transform.Translate(new Vector3(0f, num, 0f));
+			item.transform.Translate(new Vector3(0f, step, 0f));
 		}
-		scroll += num;
-		if (scroll > (float)lineLength + 960f)
+		scroll += step;
+		if (scroll > lineLength + 960f)
 		{
 			// Set to int.MaxValue so this end branch runs only once.
 			lineLength = int.MaxValue;
