@@ -46,12 +46,12 @@ public class BonusScene : SceneBase {
 				}
 				else if(s.StartsWith("%r"))
 				{
-					string s2 = s.Substring(2);
+					string text = s.Substring(2);
 					
 					// Text starts below the 720-high screen and is spaced 64 units per script
 					// line.
 					buf = Game.NewText(200, 720 + n * 64, 22,
-					                   s2,32,
+					                   text,32,
 					                   new Rect(
 						0, 960 + n * 64, 1280, 128),
 					                   Color.red,
@@ -107,12 +107,12 @@ public class BonusScene : SceneBase {
 	public float scroll = 0;
 		
 	private void Update(){
-		float addX = Time.deltaTime * messageSpeed;
+		float step = Time.deltaTime * messageSpeed;
 		foreach(GameObject go in MessageBuffer)
 		{
-			go.transform.Translate( new Vector3(0,addX,0));
+			go.transform.Translate( new Vector3(0,step,0));
 		}
-		scroll = scroll + addX;
+		scroll = scroll + step;
 	}
 	
 }
