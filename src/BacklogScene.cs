@@ -66,38 +66,38 @@ public class BacklogScene : SceneBase {
 		int py = 80;
 		foreach(MainScene.BackLog log in list)
 		{
-			Log l = new Log();
-			LogList.Add(l);
+			Log entry = new Log();
+			LogList.Add(entry);
 
 			int currentPyOld = py;
-			string s = log.message.TrimEnd();
-			GameObject buf = Game.NewText(400, py, 30, s, 28);
-			scroll.Add (buf);
-			int height = (int)buf.Height ();
+			string message = log.message.TrimEnd();
+			GameObject text = Game.NewText(400, py, 30, message, 28);
+			scroll.Add (text);
+			int height = (int)text.Height ();
 			n++;
 			yMax += height;
 			py += height;
-			l.TextSprite = buf;
+			entry.TextSprite = text;
 			// Only lines with a voice get a replay button; the voice string is split on '|' into
 			// two parts when clicked.
 			if(string.Empty != log.voice && null != log.voice){
 				// Copied per iteration so each button's delegate keeps its own index into the
 				// list.
 				int count = voiceCounter;
-				Button but = Game.NewButton(330, (py + currentPyOld) / 2 - 30, "log_vo_off", 30);
-				but.OnClicked = delegate () {
-					string[] voi = list[count].voice.Split('|');
+				Button voiceButton = Game.NewButton(330, (py + currentPyOld) / 2 - 30, "log_vo_off", 30);
+				voiceButton.OnClicked = delegate () {
+					string[] voice = list[count].voice.Split('|');
 					int eff = list[count].voiceEffect;
 					controller.sound.SoundEffect("Voice", eff);
-					SoundController.PlayVoice(voi[0], voi[1],null);
+					SoundController.PlayVoice(voice[0], voice[1],null);
 				} ;
-				but.SetPressedImage("log_vo_on");
-				scroll.Add(but);
-				l.VoiceButton = but;
+				voiceButton.SetPressedImage("log_vo_on");
+				scroll.Add(voiceButton);
+				entry.VoiceButton = voiceButton;
 			}
 			
 			// Midpoint of the text block, used by the arrow keys to centre the view on this entry.
-			l.PosY = ((py+currentPyOld)/2);
+			entry.PosY = ((py+currentPyOld)/2);
 			n++;
 			voiceCounter++;
 			py += 120;
@@ -110,7 +110,7 @@ public class BacklogScene : SceneBase {
 
 		key.OnScroll = delegate (Vector2 cur, Vector2 delta) {
 			key.ClearCursor(null);
-			scroll.DoScroll(new Vector3(0.0f, -delta.y * 3));
+			scroll.DoScroll(new Vector3(0.0f, -delta.y * SCROLL_FACTOR));
 		};
 		key.OnArrowKey = delegate(KeyInput.Direction d) {
 			if (d == KeyInput.Direction.Down)
