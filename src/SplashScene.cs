@@ -81,7 +81,7 @@ public class SplashScene : SceneBase
 
     IEnumerator LogoWithClick(string name, Action next = null)
     {
-        Action n = null;
+        Action proceed = null;
 
         yield return new WaitForEndOfFrame();
 
@@ -101,29 +101,29 @@ public class SplashScene : SceneBase
             }
         };
 
-        var png = Game.NewSprite(1173, 611, "a01_1", 550);
-        png.SetAnimation(
+        var toast = Game.NewSprite(1173, 611, "a01_1", 550);
+        toast.SetAnimation(
             3,
             "a01_1",
             "a01_2",
             "a01_3",
             "a01_4"
         );
-        iTween.FadeTo(png.gameObject, iTween.Hash(
+        iTween.FadeTo(toast.gameObject, iTween.Hash(
         "loopType", "pingpong",
         "alpha", 0f
         ));
 
-        n = () =>
+        proceed = () =>
         {
 
             Debug.Log("Next");
-            // n is cleared on the first run, so repeated clicks or submits cannot start next
+            // proceed is cleared on the first run, so repeated clicks or submits cannot start next
             // twice.
-            n = null;
+            proceed = null;
             bg.gameObject.SetColor(Color.black);
             Destroy(button.gameObject, 0.5f);
-            Destroy(png.gameObject, 0.5f);
+            Destroy(toast.gameObject, 0.5f);
             iTween.FadeTo(button.gameObject, 0, 0.5f);
             StartCoroutine(Game.Delay(0.5f, () =>
                 {
@@ -133,9 +133,9 @@ public class SplashScene : SceneBase
 
         button.OnClicked = () =>
         {
-            if (n != null)
+            if (proceed != null)
             {
-                n();
+                proceed();
             }
         };
     }
