@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class TitleScene : SceneBase {
 
-	private SpriteBase t;
+	private SpriteBase license;
 
 		#region btn_debug
 
@@ -32,28 +32,28 @@ public class TitleScene : SceneBase {
         var buttons = new List<Button>();
 
         //背景作成
-        var backButton = new Object();
+        var backPrefab = new Object();
 
         if (GameInitialize.Lang==GameInitialize.Language.en)
         {
-            backButton = Resources.Load("ss/n_back02_en/titleback_Control");
+            backPrefab = Resources.Load("ss/n_back02_en/titleback_Control");
         }
         else
         {
-            backButton = Resources.Load("ss/n_back02/titleback_Control");
+            backPrefab = Resources.Load("ss/n_back02/titleback_Control");
         }
 
-        GameObject back = (GameObject)Object.Instantiate(backButton);
+        GameObject back = (GameObject)Object.Instantiate(backPrefab);
         back.transform.parent = SSView.transform;
 
         if (GameInitialize.Lang == GameInitialize.Language.en)
         {
             // タイトル画面にライセンスを表示
-                t = Game.NewSprite(25, 640, "t_license");
+                license = Game.NewSprite(25, 640, "t_license");
         }
         else
         {
-            t = Game.NewSprite(365, 640, "t_lisence");
+            license = Game.NewSprite(365, 640, "t_lisence");
         }
 
         var menubar = Game.NewSprite(0, 495, "menu_bar", 2);
