@@ -37,7 +37,7 @@ public class ExtraScene : SceneBase
 		{
 			// Every entry is created with enabled set to true, so the disabled images are never
 			// used.
-			button(160, 120 + i * 100, StrList.getExtraTitle(i), StrList.getExtraBody(i), extraScript[i], string.Empty, true);
+			AddEntry(160, 120 + i * 100, StrList.getExtraTitle(i), StrList.getExtraBody(i), extraScript[i], string.Empty, true);
 		}
 		spriteBase = Game.NewSprite(670f, 130f, "black", 30f);
 		spriteBase.Scale(new Vector3(27.5f, 25.625f, 1f));
@@ -52,7 +52,7 @@ public class ExtraScene : SceneBase
 	{
 	}
 
-	private void button(int x, int y, string title, string body, string script, string itemId, bool enabled)
+	private void AddEntry(int x, int y, string title, string body, string script, string itemId, bool enabled)
 	{
 		Button extraButton = Game.NewButton(x, y, "c04_off", 20f, title, true);
 		ExtraButtons.Add(extraButton);
