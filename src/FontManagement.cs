@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class FontManagement : MonoBehaviour
 {
-	private static bool onetime = false;
+	private static bool glyphsRequested = false;
 	public Font font;
 
 	/// <summary>
@@ -12,12 +12,12 @@ public class FontManagement : MonoBehaviour
 		this.font = GetComponent<TextMesh> ().font;
 		// The flag is static, so only the first instance in the process requests the glyphs; later
 		// scenes rely on them already being in the font texture.
-		if (!onetime){
+		if (!glyphsRequested){
 			// Requesting the characters builds their glyphs into the dynamic font texture up
 			// front, so text first shown later needs no glyph build at that moment.
 			font.RequestCharactersInTexture (moji);
 		}
-		onetime = true;
+		glyphsRequested = true;
 	}
 
 	void Font_textureRebuilt (Font obj) {
