@@ -6,14 +6,14 @@ public class FollowFade : MonoBehaviour
 	/// Copying in Awake as well avoids one frame in the wrong colour before the first Update.
 	/// </summary>
 	void Awake (){
-		Alpha ();
+		CopyParentColor ();
 	}
 
 	void Update (){
-		Alpha ();
+		CopyParentColor ();
 	}
 
-	void Alpha (){
+	void CopyParentColor (){
 		Transform parent = gameObject.transform.parent;
 		// The colour is copied every frame, so parent fades carry over to this child; a missing
 		// parent throws.
