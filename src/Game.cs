@@ -200,44 +200,44 @@ public sealed class Game : MonoBehaviour
 			image = "ui/" + image;
 		}
 		Texture2D texture2D;
-		string text = string.Empty;
+		string path = string.Empty;
 		if (GameInitialize.Lang == GameInitialize.Language.ZH)
 		{
-			string text2 = Application.streamingAssetsPath + "/ZH/" + image + ".png";
-			string text3 = Application.streamingAssetsPath + "/ZH/" + image + ".jpg";
-			if (File.Exists(text2))
+			string pngPath = Application.streamingAssetsPath + "/ZH/" + image + ".png";
+			string jpgPath = Application.streamingAssetsPath + "/ZH/" + image + ".jpg";
+			if (File.Exists(pngPath))
 			{
-				text = text2;
+				path = pngPath;
 			}
-			else if (File.Exists(text3))
+			else if (File.Exists(jpgPath))
 			{
-				text = text3;
+				path = jpgPath;
 			}
 			else
 			{
-				text2 = Application.streamingAssetsPath + "/" + image + ".png";
-				text3 = Application.streamingAssetsPath + "/" + image + ".jpg";
-				if (File.Exists(text2))
+				pngPath = Application.streamingAssetsPath + "/" + image + ".png";
+				jpgPath = Application.streamingAssetsPath + "/" + image + ".jpg";
+				if (File.Exists(pngPath))
 				{
-					text = text2;
+					path = pngPath;
 				}
-				else if (File.Exists(text3))
+				else if (File.Exists(jpgPath))
 				{
-					text = text3;
+					path = jpgPath;
 				}
 			}
 		}
 		else
 		{
-			string text4 = Application.streamingAssetsPath + "/" + image + ".png";
-			string text5 = Application.streamingAssetsPath + "/" + image + ".jpg";
-			if (File.Exists(text4))
+			string pngPath = Application.streamingAssetsPath + "/" + image + ".png";
+			string jpgPath = Application.streamingAssetsPath + "/" + image + ".jpg";
+			if (File.Exists(pngPath))
 			{
-				text = text4;
+				path = pngPath;
 			}
-			else if (File.Exists(text5))
+			else if (File.Exists(jpgPath))
 			{
-				text = text5;
+				path = jpgPath;
 			}
 		}
 		// Cache lookup is keyed by the image name, not the resolved path, so a texture cached
@@ -251,12 +251,12 @@ public sealed class Game : MonoBehaviour
 		{
 			texture2D = longCache.get(image);
 		}
-		else if (File.Exists(text))
+		else if (File.Exists(path))
 		{
 			// The 2x2 size is only a placeholder; LoadImage resizes the texture to the file's real
 			// dimensions.
 			texture2D = new Texture2D(2, 2, TextureFormat.ARGB32, false);
-			byte[] data = ReadAllBytes(text);
+			byte[] data = ReadAllBytes(path);
 			texture2D.filterMode = FilterMode.Bilinear;
 			texture2D.wrapMode = TextureWrapMode.Clamp;
 			// The second argument marks the texture non-readable after upload, so the pixel copy
