@@ -295,30 +295,30 @@ public sealed class Game : MonoBehaviour
 	/// </summary>
 	public static Texture2D LoadBundleImage(string image, bool addCache = true)
 	{
-		string text = "ui";
-		string[] array = image.Split('/');
-		if (array.Length > 1)
+		string bundleName = "ui";
+		string[] parts = image.Split('/');
+		if (parts.Length > 1)
 		{
-			text = array[0];
+			bundleName = parts[0];
 		}
-		if (text == null || text == string.Empty)
+		if (bundleName == null || bundleName == string.Empty)
 		{
 			Debug.Log("不明なbundle");
 			return null;
 		}
 		AssetBundle assetBundle = null;
-		if (bundleList.ContainsKey(text))
+		if (bundleList.ContainsKey(bundleName))
 		{
-			assetBundle = bundleList[text];
+			assetBundle = bundleList[bundleName];
 		}
 		else
 		{
 			// Each bundle is opened once and kept in bundleList for the rest of the run; opening
 			// the same bundle file twice fails.
-			assetBundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/" + text);
-			bundleList.Add(text, assetBundle);
+			assetBundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/" + bundleName);
+			bundleList.Add(bundleName, assetBundle);
 		}
-		Texture2D texture2D = assetBundle.LoadAsset<Texture2D>((array.Length <= 1) ? array[0] : array[1]);
+		Texture2D texture2D = assetBundle.LoadAsset<Texture2D>((parts.Length <= 1) ? parts[0] : parts[1]);
 		if (texture2D == null)
 		{
 			texture2D = new Texture2D(1, 1);
@@ -412,9 +412,9 @@ public sealed class Game : MonoBehaviour
 		if (text != null)
 		{
 			Bounds bounds = gameObject.GetComponent<Renderer>().bounds;
-			GameObject gameObject2 = NewText(x, y, (int)priority + 1, text, 32, new Rect(x, y, bounds.size.x, bounds.size.y));
-			gameObject2.transform.parent = component.transform;
-			component.Text = gameObject2;
+			GameObject label = NewText(x, y, (int)priority + 1, text, 32, new Rect(x, y, bounds.size.x, bounds.size.y));
+			label.transform.parent = component.transform;
+			component.Text = label;
 		}
 		return component;
 	}
@@ -534,30 +534,30 @@ public sealed class Game : MonoBehaviour
 			ToastQueue.Enqueue(str);
 			return;
 		}
-		GameObject gameObject2 = new GameObject();
-		gameObject2.name = "Toast";
+		GameObject toast = new GameObject();
+		toast.name = "Toast";
 		SpriteBase spriteBase = NewSprite(0f, -72f, "black", 0f);
 		spriteBase.GetComponent<Renderer>().sortingOrder = LayerUI;
 		spriteBase.Scale(new Vector3(80f, 4.5f, 1f));
 		GameExtention.SetAlpha(spriteBase.gameObject, 0.6f);
-		spriteBase.gameObject.transform.parent = gameObject2.transform;
+		spriteBase.gameObject.transform.parent = toast.transform;
 		// The toast survives scene loads so that a scene change does not cut off its timed
 		// slide-out.
-		UnityEngine.Object.DontDestroyOnLoad(gameObject2);
-		GameObject gameObject3 = NewText(0f, -72f, 1, str, 32, new Rect(0f, 0f, 1280f, 72f), Color.white);
-		gameObject3.gameObject.transform.parent = gameObject2.transform;
-		gameObject3.GetComponent<Renderer>().sortingOrder = LayerUI;
-		iTween.MoveTo(gameObject2, new Vector3(0f, -72f, 0f), 0.3f);
+		UnityEngine.Object.DontDestroyOnLoad(toast);
+		GameObject label = NewText(0f, -72f, 1, str, 32, new Rect(0f, 0f, 1280f, 72f), Color.white);
+		label.gameObject.transform.parent = toast.transform;
+		label.GetComponent<Renderer>().sortingOrder = LayerUI;
+		iTween.MoveTo(toast, new Vector3(0f, -72f, 0f), 0.3f);
 		// Timeline: 0.3s slide in, 2s hold, 0.3s slide out and destroy, then a 0.5s gap before the
 		// next queued message.
 		Mono.StartCoroutine(Delay(0.3f, delegate
 		{
 			Mono.StartCoroutine(Delay(2f, delegate
 			{
-				iTween.MoveTo(gameObject2, new Vector3(0f, 72f, 0f), 0.3f);
+				iTween.MoveTo(toast, new Vector3(0f, 72f, 0f), 0.3f);
 				Mono.StartCoroutine(Delay(0.3f, delegate
 				{
-					UnityEngine.Object.Destroy(gameObject2);
+					UnityEngine.Object.Destroy(toast);
 					if (ToastQueue.Count > 0)
 					{
 						Mono.StartCoroutine(Delay(0.5f, delegate
@@ -613,10 +613,10 @@ public sealed class Game : MonoBehaviour
 				AsyncOperation ope;
 				if (mode == SceneMode.Additive)
 				{
-					GameObject gameObject4 = FindRootObject(SceneManager.GetActiveScene());
-					sceneHistory.Push(gameObject4);
-					SceneBase component2 = gameObject4.GetComponent<SceneBase>();
-					component2.gameObject.SetActive(false);
+					GameObject root = FindRootObject(SceneManager.GetActiveScene());
+					sceneHistory.Push(root);
+					SceneBase scene = root.GetComponent<SceneBase>();
+					scene.gameObject.SetActive(false);
 					// Each stacked scene raises the sorting Layer by 10 so that its new sprites
 					// draw above those of the scenes beneath; ReturnScene undoes this.
 					Layer += 10;
@@ -624,18 +624,18 @@ public sealed class Game : MonoBehaviour
 				}
 				else if (mode == SceneMode.Replace)
 				{
-					GameObject gameObject3 = FindRootObject(SceneManager.GetActiveScene());
-					SceneBase component = gameObject3.GetComponent<SceneBase>();
-					component.key.Enabled = false;
+					GameObject root = FindRootObject(SceneManager.GetActiveScene());
+					SceneBase scene = root.GetComponent<SceneBase>();
+					scene.key.Enabled = false;
 					SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
 					ope = SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
 				}
 				else if (mode == SceneMode.Overlay)
 				{
-					GameObject gameObject2 = FindRootObject(SceneManager.GetActiveScene());
-					sceneHistory.Push(gameObject2);
-					SceneBase component3 = gameObject2.GetComponent<SceneBase>();
-					component3.key.Enabled = false;
+					GameObject root = FindRootObject(SceneManager.GetActiveScene());
+					sceneHistory.Push(root);
+					SceneBase scene = root.GetComponent<SceneBase>();
+					scene.key.Enabled = false;
 					Layer += 10;
 					ope = SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
 				}
@@ -683,11 +683,11 @@ public sealed class Game : MonoBehaviour
 			SceneChangeLock = true;
 			if (!immediate)
 			{
-				GameObject gameObject2 = GameObject.Find("FadeSprite");
-				iTween.FadeTo(gameObject2, iTween.Hash("alpha", 1f, "time", 0.5f));
+				GameObject fade = GameObject.Find("FadeSprite");
+				iTween.FadeTo(fade, iTween.Hash("alpha", 1f, "time", 0.5f));
 				// The fade back in is queued in advance with a 0.5s delay, so it runs while the
 				// previous scene is being restored.
-				iTween.FadeTo(gameObject2, iTween.Hash("alpha", 0f, "delay", 0.5f, "time", 0.5f));
+				iTween.FadeTo(fade, iTween.Hash("alpha", 0f, "delay", 0.5f, "time", 0.5f));
 			}
 			Mono.StartCoroutine(Delay((!immediate) ? 0.5f : 0.01f, delegate
 			{
@@ -695,19 +695,19 @@ public sealed class Game : MonoBehaviour
 				if (SceneManager.sceneCount > 1)
 				{
 					Layer -= 10;
-					GameObject gameObject3 = sceneHistory.Pop();
-					Debug.Log("Pop" + gameObject3.name);
-					gameObject3.SetActive(true);
-					SceneBase component = gameObject3.GetComponent<SceneBase>();
-					component.key.Enabled = true;
+					GameObject previous = sceneHistory.Pop();
+					Debug.Log("Pop" + previous.name);
+					previous.SetActive(true);
+					SceneBase scene = previous.GetComponent<SceneBase>();
+					scene.key.Enabled = true;
 					Scene activeScene = SceneManager.GetActiveScene();
 					AsyncOperation op = SceneManager.UnloadSceneAsync(activeScene);
 					// Unity's WaitWhile resumes once the predicate turns false, so the callback
 					// runs once the unload has finished.
 					Mono.StartCoroutine(WaitWhile(() => !op.isDone, delegate
 					{
-						SceneManager.SetActiveScene(FindBelongScene(gameObject3));
-						component.SceneActivate();
+						SceneManager.SetActiveScene(FindBelongScene(previous));
+						scene.SceneActivate();
 					}));
 				}
 				Mono.StartCoroutine(Delay((!immediate) ? 0.5f : 0.01f, delegate
@@ -733,9 +733,9 @@ public sealed class Game : MonoBehaviour
 		{
 			Scene sceneAt = SceneManager.GetSceneAt(i);
 			GameObject[] rootGameObjects = sceneAt.GetRootGameObjects();
-			foreach (GameObject gameObject2 in rootGameObjects)
+			foreach (GameObject candidate in rootGameObjects)
 			{
-				if (gameObject2 == gameObject)
+				if (candidate == gameObject)
 				{
 					return sceneAt;
 				}
