@@ -63,22 +63,22 @@ public class SpriteBase : MonoBehaviour
 		// sprite whose running total passes the position in the cycle is shown.
 		if (TimingArray != null && TimingArray.Length > 0)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			for (num3 = 0; num3 < TimingArray.Length; num3++)
+			int cycleLength = 0;
+			int runningTotal = 0;
+			int index = 0;
+			for (index = 0; index < TimingArray.Length; index++)
 			{
-				num += TimingArray[num3];
+				cycleLength += TimingArray[index];
 			}
-			for (num3 = 0; num3 < TimingArray.Length; num3++)
+			for (index = 0; index < TimingArray.Length; index++)
 			{
-				num2 += TimingArray[num3];
-				if (CurrentFrame % num < num2)
+				runningTotal += TimingArray[index];
+				if (CurrentFrame % cycleLength < runningTotal)
 				{
 					break;
 				}
 			}
-			base.GetComponent<SpriteRenderer>().sprite = Animation[num3 % Animation.Length];
+			base.GetComponent<SpriteRenderer>().sprite = Animation[index % Animation.Length];
 		}
 	}
 
