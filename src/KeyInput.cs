@@ -402,10 +402,10 @@ public class KeyInput : MonoBehaviour {
 		// nothing. The first arrow press puts the cursor back on FirstTarget, which ClearCursor
 		// stores.
 		if (CursorInput){
-			Func<KeyPhase,bool>[] x = new Func<KeyPhase, bool>[]{Up,Down,Left,Right};
-			var y = new Direction[]{Direction.Up,Direction.Down,Direction.Left,Direction.Right};
+			Func<KeyPhase,bool>[] arrows = new Func<KeyPhase, bool>[]{Up,Down,Left,Right};
+			var directions = new Direction[]{Direction.Up,Direction.Down,Direction.Left,Direction.Right};
 			for (int i = 0; i < 4; i++) {
-				if (x[i](KeyPhase.Press)||(x[i](KeyPhase.Default)&&Repeat())) {
+				if (arrows[i](KeyPhase.Press)||(arrows[i](KeyPhase.Default)&&Repeat())) {
 					if (FirstTarget != null) {
 						target = FirstTarget;
 					}
@@ -413,7 +413,7 @@ public class KeyInput : MonoBehaviour {
 						SetCursor(target);
 					}
 					if (OnArrowKey != null) {
-						OnArrowKey(y[i]);
+						OnArrowKey(directions[i]);
 					}
 					repeatFlag = true;
 					inputWait = INPUT_WAIT;
