@@ -78,56 +78,56 @@ public class OptionScene : SceneBase
 	/// </summary>
 	private void Button(string text, int type, string buttonName, OptionScene.ButtonName name, string chara = "", string voice = "")
 	{
-		Button button = Game.NewButton((float)this.cx, (float)this.cy, "opt_w_00_off", 10f, null, true);
+		Button button = Game.NewButton(this.cx, this.cy, "opt_w_00_off", 10f, null, true);
 		this.scroll.Add(button);
 		this.DummyButton.Add(button);
 		// Type 4 labels sit at the row origin. The other types are offset by (50, 45).
-		SpriteBase spriteBase = Game.NewSprite((float)this.cx + (float)((type == 4 ? 0 : 50)), (float)this.cy + (float)((type == 4 ? 0 : 45)), text, 11f, false, false, true, false);
+		SpriteBase spriteBase = Game.NewSprite(this.cx + (type == 4 ? 0 : 50), this.cy + (type == 4 ? 0 : 45), text, 11f, false, false, true, false);
 		spriteBase.transform.parent = button.transform;
 		if (type == 1)
 		{
-			Button button1 = Game.NewButton((float)(this.cx + 515), (float)(this.cy + 30), buttonName, 12f, null, true);
-			button1.OnClicked = () => this.DidSelectButton(name);
-			button1.transform.parent = button.transform;
+			Button toggle = Game.NewButton(this.cx + 515, this.cy + 30, buttonName, 12f, null, true);
+			toggle.OnClicked = () => this.DidSelectButton(name);
+			toggle.transform.parent = button.transform;
 			// Add throws if the same name is used twice on one page. Slider rows use the indexer
 			// instead.
-			this.ButtonMap.Add(name, button1);
-			button.CenterkeyTask = () => button1.OnClicked();
+			this.ButtonMap.Add(name, toggle);
+			button.CenterkeyTask = () => toggle.OnClicked();
 		}
 		else if (type == 2)
 		{
-			Button button2 = Game.NewButton((float)(this.cx + 515), (float)(this.cy + 30), buttonName, 12f, null, true);
-			button2.OnClicked = () => this.DidSelectButton(name);
-			button2.transform.parent = button.transform;
-			this.ButtonMap.Add(name, button2);
-			button.CenterkeyTask = () => button2.OnClicked();
+			Button toggle = Game.NewButton(this.cx + 515, this.cy + 30, buttonName, 12f, null, true);
+			toggle.OnClicked = () => this.DidSelectButton(name);
+			toggle.transform.parent = button.transform;
+			this.ButtonMap.Add(name, toggle);
+			button.CenterkeyTask = () => toggle.OnClicked();
 		}
 		else if (type == 3 || type == 4)
 		{
-			SpriteBase spriteBase3 = Game.NewSprite((float)(this.cx + 385), (float)(this.cy + 30), buttonName, 12f, false, false, true, false);
-			spriteBase3.transform.parent = button.transform;
-			Button button3 = Game.NewButton((float)(this.cx + 440), (float)(this.cy + 30), "q01", 13f, null, true);
+			SpriteBase bar = Game.NewSprite(this.cx + 385, this.cy + 30, buttonName, 12f, false, false, true, false);
+			bar.transform.parent = button.transform;
+			Button knob = Game.NewButton(this.cx + 440, this.cy + 30, "q01", 13f, null, true);
 			// This is the slider knob. LoadOptionFlag moves it 75 units per step from this start,
 			// so step 0 sits at cx+440 and step 4 at cx+740.
-			this.ButtonMap[name] = button3;
-			button3.transform.parent = button.transform;
+			this.ButtonMap[name] = knob;
+			knob.transform.parent = button.transform;
 			for (int i = 0; i < 5; i++)
 			{
 				// Copies the loop variable so that each hit area's closure keeps its own step, 0
 				// to 4.
-				int num = i;
+				int step = i;
 				// Each hit area is 75 wide and starts 30 left of the knob position for its step.
 				// Clicking anywhere on that span selects the step.
-				Button button4 = Game.NewEmptyButton((float)(this.cx + 440 - 30) + (float)(75 * i), (float)this.cy + 30f, 75f, 80f, 12f);
-				button4.OnClicked = () => this.DidSelectButton(name, num, chara, voice);
-				button4.transform.parent = button.transform;
+				Button hitArea = Game.NewEmptyButton(this.cx + 440 - 30 + 75 * i, this.cy + 30f, 75f, 80f, 12f);
+				hitArea.OnClicked = () => this.DidSelectButton(name, step, chara, voice);
+				hitArea.transform.parent = button.transform;
 			}
 			if (type == 4 && chara != null && string.Empty != chara)
 			{
 				// Only the first id in the list is used for display. Reading back this one id
 				// stands for the whole group.
-				int num1 = int.Parse(chara.Split(new char[] { ',' })[0]);
-				this.CharaMap[name] = num1;
+				int charaId = int.Parse(chara.Split(new char[] { ',' })[0]);
+				this.CharaMap[name] = charaId;
 			}
 			// Left and right keys go through the relative overload. That overload reads the
 			// current stored value and adds plus or minus 1.
@@ -138,29 +138,29 @@ public class OptionScene : SceneBase
 		{
 			// Shared by this row's centre-key closure and cycles 0, 1, 2. It maps to volume index
 			// 0, 2, 4 for the three preset buttons.
-			int num2 = 0;
-			string[] strArrays = new string[] { "b10_h_on", "b10_i_on", "b10_j_on" };
-			string[] strArrays1 = new string[] { "b10_h_off", "b10_i_off", "b10_j_off" };
+			int cycle = 0;
+			string[] onImages = new string[] { "b10_h_on", "b10_i_on", "b10_j_on" };
+			string[] offImages = new string[] { "b10_h_off", "b10_i_off", "b10_j_off" };
 			Button[] buttonArray = new Button[3];
 			for (int j = 0; j < 3; j++)
 			{
-				int num3 = j * 2;
-				Button button5 = Game.NewButton((float)(this.cx + 390) + (float)(j * 150), (float)(this.cy + 30), strArrays1[j], 15f, null, true);
-				button5.transform.parent = button.transform;
-				button5.OnClicked = () => this.DidSelectButton(name, num3, string.Empty, string.Empty);
-				button5.SetPressedImage(strArrays[j]);
-				buttonArray[j] = button5;
+				int volume = j * 2;
+				Button preset = Game.NewButton(this.cx + 390 + j * 150, this.cy + 30, offImages[j], 15f, null, true);
+				preset.transform.parent = button.transform;
+				preset.OnClicked = () => this.DidSelectButton(name, volume, string.Empty, string.Empty);
+				preset.SetPressedImage(onImages[j]);
+				buttonArray[j] = preset;
 			}
 			button.CenterkeyTask = () => {
-				this.DidSelectButton(name, num2 * 2, string.Empty, string.Empty);
-				Button button6 = buttonArray[num2];
+				this.DidSelectButton(name, cycle * 2, string.Empty, string.Empty);
+				Button preset = buttonArray[cycle];
 				// Briefly shows the pressed image so that keyboard use gives the same feedback as
 				// a click.
-				button6.GetComponent<SpriteRenderer>().sprite = button6.PressedImage;
+				preset.GetComponent<SpriteRenderer>().sprite = preset.PressedImage;
 				base.StartCoroutine(Game.Delay(0.2f, () => {
-					button6.GetComponent<SpriteRenderer>().sprite = button6.NormalImage;
+					preset.GetComponent<SpriteRenderer>().sprite = preset.NormalImage;
 				}));
-				num2 = (num2 + 1) % 3;
+				cycle = (cycle + 1) % 3;
 			};
 		}
 		this.cy += 155;
