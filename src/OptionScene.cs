@@ -338,7 +338,7 @@ public class OptionScene : SceneBase
 		if (button == OptionScene.ButtonName.VOICE_ALL)
 		{
 			string[] strArrays = OptionScene.AllChara.Split(new char[] { ',' });
-			for (int i = 0; i < (int)strArrays.Length; i++)
+			for (int i = 0; i < strArrays.Length; i++)
 			{
 				string str = strArrays[i];
 				this.save.VoiceVolume[int.Parse(str)] = index;
@@ -348,14 +348,13 @@ public class OptionScene : SceneBase
 		// first id.
 		if (button >= OptionScene.ButtonName.VOICE_CH1 && button <= OptionScene.ButtonName.VOICE_CH18 && string.Empty != chara)
 		{
-			string[] strArrays1 = chara.Split(new char[] { ',' });
-			string[] strArrays2 = strArrays1;
-			for (int j = 0; j < (int)strArrays2.Length; j++)
+			string[] ids = chara.Split(new char[] { ',' });
+			for (int j = 0; j < ids.Length; j++)
 			{
-				string str1 = strArrays2[j];
-				this.save.VoiceVolume[int.Parse(str1)] = index;
+				string id = ids[j];
+				this.save.VoiceVolume[int.Parse(id)] = index;
 			}
-			SoundController.PlayVoice(voice, strArrays1[0], null);
+			SoundController.PlayVoice(voice, ids[0], null);
 		}
 		// Refreshes the display a frame later, after any scene or dialog started above has had a
 		// chance to act.
