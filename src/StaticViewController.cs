@@ -62,17 +62,17 @@ public class StaticViewController : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		float num = 16f / 9f;
+		float targetAspect = 16f / 9f;
 		// Recomputed every physics step so a window resize takes effect without an event.
-		float num2 = 1f * (float)Screen.width / (float)Screen.height;
-		float num3 = 360f;
+		float screenAspect = 1f * Screen.width / Screen.height;
+		float size = 360f;
 		// Wider screens keep the 720-unit height; narrower ones grow the view so the full 1280
 		// width stays visible. Example: a 4:3 screen gives 360 × (16/9)/(4/3) = 480.
-		if (num2 < num)
+		if (screenAspect < targetAspect)
 		{
-			num3 = 360f * (num / num2);
+			size = 360f * (targetAspect / screenAspect);
 		}
-		Camera.main.orthographicSize = num3;
+		Camera.main.orthographicSize = size;
 	}
 
 	public void UnlockTrophy(int id)
