@@ -41,7 +41,7 @@ public class StaticViewController : MonoBehaviour
 			Button button = Game.NewButton(array[i].x, array[i].y, "black", 0f, null, true);
 			button.Scale(new Vector3(80f, 45f));
 			// Sorting order 100 draws them above ordinary sprites.
-			button.GetComponent<SpriteRenderer>().sortingOrder = 100;
+			button.GetComponent<SpriteRenderer>().sortingOrder = Game.LayerUI;
 			button.transform.parent = gameObject.transform;
 		}
 	}
@@ -51,7 +51,7 @@ public class StaticViewController : MonoBehaviour
 		if (Loading == null)
 		{
 			Loading = Game.NewSprite(1140f, 592f, "loading", 0f, false, false, true, false);
-			Loading.GetComponent<SpriteRenderer>().sortingOrder = 100;
+			Loading.GetComponent<SpriteRenderer>().sortingOrder = Game.LayerUI;
 			// A z of -1001 puts the icon in front of the rest of the scene.
 			GameExtention.SetZ(Loading.gameObject, -1001f);
 			Loading.transform.parent = null;

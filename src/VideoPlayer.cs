@@ -116,7 +116,7 @@ public class VideoPlayer : MonoBehaviour {
 		
 		Button b=Game.NewEmptyButton(0, 0, 1280, 720, 0);
 		b.name="Next";
-		b.GetComponent<Renderer>().sortingOrder=100; // クリックを受け付けるよう前面に置く
+		b.GetComponent<Renderer>().sortingOrder=Game.LayerUI; // クリックを受け付けるよう前面に置く
 		
 		b.OnClicked = () => {
 			target.GetComponent<VideoPlayer>().End();
