@@ -57,18 +57,18 @@ public class SoundController : MonoBehaviour
 		}, StringSplitOptions.None);
 		foreach (string obj in array)
 		{
-			string[] array2 = obj.Split(',');
+			string[] columns = obj.Split(',');
 			// Split always returns at least one element, so this check never skips; blank lines
 			// pass through and match neither kind.
-			if (array2.Length != 0)
+			if (columns.Length != 0)
 			{
-				if (array2[0] == "BGM")
+				if (columns[0] == "BGM")
 				{
-					BGMPath.Add(array2[3], "sound/" + array2[2]);
+					BGMPath.Add(columns[3], "sound/" + columns[2]);
 				}
-				else if (array2[0] == "SE")
+				else if (columns[0] == "SE")
 				{
-					SEPath.Add(array2[3], "sound/" + array2[2]);
+					SEPath.Add(columns[3], "sound/" + columns[2]);
 				}
 			}
 		}
@@ -153,26 +153,26 @@ public class SoundController : MonoBehaviour
 		}
 		else if (name == "SE")
 		{
-			AudioSource component2 = GameObject.Find("SoundController/SESource").GetComponent<AudioSource>();
+			AudioSource component = GameObject.Find("SoundController/SESource").GetComponent<AudioSource>();
 			if (effectGroup < 0)
 			{
-				component2.outputAudioMixerGroup = MixerGroup[1];
+				component.outputAudioMixerGroup = MixerGroup[1];
 			}
 			else
 			{
-				component2.outputAudioMixerGroup = MixerGroup[effectGroup];
+				component.outputAudioMixerGroup = MixerGroup[effectGroup];
 			}
 		}
 		else if (name == "Voice")
 		{
-			AudioSource component3 = GameObject.Find("SoundController/VoiceSource").GetComponent<AudioSource>();
+			AudioSource component = GameObject.Find("SoundController/VoiceSource").GetComponent<AudioSource>();
 			if (effectGroup < 0)
 			{
-				component3.outputAudioMixerGroup = MixerGroup[2];
+				component.outputAudioMixerGroup = MixerGroup[2];
 			}
 			else
 			{
-				component3.outputAudioMixerGroup = MixerGroup[effectGroup];
+				component.outputAudioMixerGroup = MixerGroup[effectGroup];
 			}
 		}
 	}
@@ -290,14 +290,14 @@ public class SoundController : MonoBehaviour
 
 	public static void PlayVoice(string fileName, string chara, Action callback)
 	{
-		int num = 18;
+		int charaId = 18;
 		// A character id that does not parse falls back to 18.
-		num = ((!int.TryParse(chara, out num)) ? 18 : num);
+		charaId = ((!int.TryParse(chara, out charaId)) ? 18 : charaId);
 		SaveData.CommonData common = SaveData.Common;
-		if (!common.VoiceVolume.ContainsKey(num))
+		if (!common.VoiceVolume.ContainsKey(charaId))
 		{
 			// Characters without a saved volume get level 2, i.e. 0.5 after the 0.25 scaling.
-			common.VoiceVolume[num] = 2;
+			common.VoiceVolume[charaId] = 2;
 		}
 		if (!Find())
 		{
@@ -317,7 +317,7 @@ public class SoundController : MonoBehaviour
 				return;
 			}
 			sound.VoicePlayer.clip = audioClip;
-			sound.VoicePlayer.volume = 0.25f * (float)common.VoiceVolume[num];
+			sound.VoicePlayer.volume = 0.25f * common.VoiceVolume[charaId];
 			float length = sound.VoicePlayer.clip.length;
 			if (audioClip != null)
 			{
