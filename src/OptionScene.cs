@@ -591,10 +591,10 @@ public class OptionScene : SceneBase
 	/// </summary>
 	private void Separator(string text)
 	{
-		SpriteBase spriteBase = Game.NewSprite((float)this.cx, (float)this.cy, "opt_w_01", 10f, false, false, true, false);
+		SpriteBase spriteBase = Game.NewSprite(this.cx, this.cy, "opt_w_01", 10f, false, false, true, false);
 		this.scroll.Add(spriteBase);
-		SpriteBase spriteBase1 = Game.NewSprite((float)this.cx, (float)this.cy, text, 11f, false, false, true, false);
-		this.scroll.Add(spriteBase1);
+		SpriteBase label = Game.NewSprite(this.cx, this.cy, text, 11f, false, false, true, false);
+		this.scroll.Add(label);
 		this.cy += 65;
 	}
 
