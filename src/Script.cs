@@ -14,7 +14,7 @@ public class Script {
 	public List<string> LabelTitle = new List<string>();
 	public string FileName = string.Empty;
 	static HashSet<char> AllKanji = new HashSet<char>();
-	static string[] list = new string[] {//すべてのファイル名はこの中にはいる.
+	static string[] scriptNames = new string[] {//すべてのファイル名はこの中にはいる.
 		"extra01_haruchie",
 		"extra02_kiyorika",
 		"extra03_hisayasu",
@@ -79,7 +79,7 @@ public class Script {
 	//スクリプトから漢字だけ引っ張ってくる
 	public static void KanjiScript() {
 		StringBuilder sb = new StringBuilder();
-		foreach (string scriptname in list) {
+		foreach (string scriptname in scriptNames) {
 			Debug.Log("ファイル解析中" + scriptname);
 			TextAsset asset = Resources.Load (StrList.getScriptFolder() + "/" + scriptname, typeof(TextAsset)) as TextAsset;
 			string text = asset.text;
