@@ -59,11 +59,11 @@ public class ChartDetailScene : SceneBase {
 		
 		createChart();
 		
-		Button Load = Game.NewButton( 10, 10, "b01_off",50);
-		Load.OnClicked =delegate () {
+		Button back = Game.NewButton( 10, 10, "b01_off",50);
+		back.OnClicked =delegate () {
 			Game.ReturnScene("ChartSelectScene",false);
 		};
-		Load.SetPressedImage("b01_on");
+		back.SetPressedImage("b01_on");
 		
 		// The title screen opens this scene without a save button; only Load is offered there.
 		if(SaveLoadMode != SaveLoadScene.Mode.Title)
@@ -107,7 +107,7 @@ public class ChartDetailScene : SceneBase {
 			key.SetCursor(key.target);
 		};
 
-		key.ShortcutCancel = Load;
+		key.ShortcutCancel = back;
 		
 		scroll.SetAutoBounds(new Rect(0f, 0f, 1280f, 720f), new Rect(1280f / 2f, 720f / 2f, 1280f / 2f, 720f / 2f));
 		if(key.FirstTarget != null)
@@ -158,20 +158,20 @@ public class ChartDetailScene : SceneBase {
 		textBuf.transform.parent = ChartTitle.transform;
 		
 		ButtonList.Clear();
-		List<List<ChartNode>> line = loadCSVScript(script);
+		List<List<ChartNode>> rows = loadCSVScript(script);
 		int py = 0;
 		int px = 0;
 		int width = 0;
-		foreach (List<ChartNode> list in line)
+		foreach (List<ChartNode> row in rows)
 		{
-			foreach (ChartNode sublis in list)
+			foreach (ChartNode node in row)
 			{
 				// A node counts as empty when its label is set but not yet reached in the save
 				// data; a node with no label always shows.
 				bool isEmpty=true;
-				if(sublis.label != null)
+				if(node.label != null)
 				{
-					if (SaveData.GetLabel(sublis.label) != 0)
+					if (SaveData.GetLabel(node.label) != 0)
 					{
 						isEmpty=false;
 					}
@@ -179,19 +179,19 @@ public class ChartDetailScene : SceneBase {
 					isEmpty=false;
 				}
 				if(!isEmpty){
-					elementNode(px, py, sublis.option, sublis.date, sublis.script, sublis.label, sublis.secret);
+					elementNode(px, py, node.option, node.date, node.script, node.label, node.secret);
 				}
 				// Links of types 2, 3 and 4 pass this test even for hidden nodes, but the inner
 				// check then draws them only for reached labels.
-				if( !isEmpty && sublis.next != 0 || sublis.next == 2 || sublis.next == 3 || sublis.next == 4)
+				if( !isEmpty && node.next != 0 || node.next == 2 || node.next == 3 || node.next == 4)
 				{
-					if (!isEmpty || (SaveData.GetLabel(sublis.label) != 0))
+					if (!isEmpty || (SaveData.GetLabel(node.label) != 0))
 					{
-						elementLine(px, py, sublis.next, sublis.down);
+						elementLine(px, py, node.next, node.down);
 					}
 				}
 				if(!isEmpty){
-					elementKey(px, py, sublis.key);
+					elementKey(px, py, node.key);
 				}
 				// Each column is 370 units wide and each row 180 units high.
 				px += 370;
@@ -328,9 +328,9 @@ public class ChartDetailScene : SceneBase {
 		}
 		
 		
-		Button ButtonBuf = Game.NewButton(px, py, o, 15);
-		scroll.Add(ButtonBuf);
-		ButtonBuf.OnClicked = delegate () {
+		Button button = Game.NewButton(px, py, o, 15);
+		scroll.Add(button);
+		button.OnClicked = delegate () {
 			if(option == "next" || option == "prev")
 			{
 				scroll.Clear();
@@ -355,7 +355,7 @@ public class ChartDetailScene : SceneBase {
 		{
 			CenterX = px + 70;
 			CenterY = py + 70;
-			key.FirstTarget = ButtonBuf.gameObject;
+			key.FirstTarget = button.gameObject;
 		}
 		
 		if(option != "next" && option != "prev")
@@ -382,7 +382,7 @@ public class ChartDetailScene : SceneBase {
 			});
 			CenterX = px + 70;
 			CenterY = py + 70;
-			key.FirstTarget = ButtonBuf.gameObject;
+			key.FirstTarget = button.gameObject;
 			scroll.Add(ch);
 		}
 		
@@ -401,7 +401,7 @@ public class ChartDetailScene : SceneBase {
 			SpriteBase ch = Game.NewSprite(px - 10, py - 10, i, 17);
 			scroll.Add(ch);
 		}
-		ButtonList.Add(ButtonBuf);
+		ButtonList.Add(button);
 	}
 	
 	private void elementLine(int px, int py, int l, ChartNode c)
