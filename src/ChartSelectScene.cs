@@ -73,12 +73,12 @@ public class ChartSelectScene : SceneBase {
 		base.SceneStart();
 		LoadCurrentpoint();
 		Game.NewSprite(0f, 0f, "menu_back", 0f);
-		Button button2 = Game.NewButton(10f, 10f, "b01_off", 50f, null, true);
-		button2.OnClicked = delegate
+		Button back = Game.NewButton(10f, 10f, "b01_off", 50f, null, true);
+		back.OnClicked = delegate
 		{
 			Game.ReturnScene();
 		};
-		button2.SetPressedImage("b01_on");
+		back.SetPressedImage("b01_on");
 		// Title mode offers only loading, so SaveButton stays null and the shortcut that takes it
 		// is left empty.
 		if (SaveLoadMode != SaveLoadScene.Mode.Title)
@@ -139,7 +139,7 @@ public class ChartSelectScene : SceneBase {
 		// overwritten.
 		key.ShortcutMenu = SaveButton;
 		key.ShortcutOption = LoadButton;
-		key.ShortcutCancel = button2;
+		key.ShortcutCancel = back;
 	}
 
 	private void Update()
@@ -156,39 +156,37 @@ public class ChartSelectScene : SceneBase {
 		{
 			return;
 		}
-		int num = 0;
+		int chartIndex = 0;
 		string[] labelFiles = LABEL_FILE;
 		foreach (string path in labelFiles)
 		{
 			TextAsset textAsset = Resources.Load<TextAsset>(StrList.getScriptFolder() + "/" + path);
-			string[] array = textAsset.text.Split(new string[1]
+			string[] lines = textAsset.text.Split(new string[1]
 			{
 				"\r\n"
 			}, StringSplitOptions.None);
-			string[] array2 = array;
-			foreach (string text in array2)
+			foreach (string text in lines)
 			{
 				if (text.Length != 0)
 				{
-					string[] array3 = text.Split('\t');
+					string[] fields = text.Split('\t');
 					// A later file overrides an earlier one when both list the same label.
-					CurrentPoint[array3[1]] = StrList.getChartTitle(num);
+					CurrentPoint[fields[1]] = StrList.getChartTitle(chartIndex);
 				}
 			}
-			num++;
+			chartIndex++;
 		}
 		TextAsset textAsset2 = Resources.Load<TextAsset>(StrList.getScriptFolder() + "/save_whitelist");
-		string[] array4 = textAsset2.text.Split(new string[1]
+		string[] whitelistLines = textAsset2.text.Split(new string[1]
 		{
 			"\r\n"
 		}, StringSplitOptions.None);
-		string[] array5 = array4;
-		foreach (string text2 in array5)
+		foreach (string text2 in whitelistLines)
 		{
 			if (text2.Length != 0)
 			{
-				string[] array6 = text2.Split(',');
-				SaveWhiteList[array6[1]] = array6[0];
+				string[] fields = text2.Split(',');
+				SaveWhiteList[fields[1]] = fields[0];
 			}
 		}
 	}
@@ -241,19 +239,19 @@ public class ChartSelectScene : SceneBase {
 		}
 		// Offset that centres the bounding box on a 1280x720 screen. For example, sx=100 and
 		// ex=1180 give (1280-1080)/2-100 = 0, so nothing moves.
-		int num = (int)((1280f - (ex - sx)) / 2f - sx);
-		int num2 = (int)((720f - (ey - sy)) / 2f - sy);
+		int offsetX = (int)((1280f - (ex - sx)) / 2f - sx);
+		int offsetY = (int)((720f - (ey - sy)) / 2f - sy);
 		foreach (SpriteBase chartElement in chartElements)
 		{
 			// A negative offset is dropped, so the chart is only ever shifted right or down.
-			if (num > 0)
+			if (offsetX > 0)
 			{
-				chartElement.transform.Translate(new Vector3(num, 0f, 0f));
+				chartElement.transform.Translate(new Vector3(offsetX, 0f, 0f));
 			}
-			if (num2 > 0)
+			if (offsetY > 0)
 			{
 				// Subtracted because screen y grows downward in this layout.
-				chartElement.transform.Translate(new Vector3(0f, -num2, 0f));
+				chartElement.transform.Translate(new Vector3(0f, -offsetY, 0f));
 			}
 		}
 	}
