@@ -43,7 +43,7 @@ public class SaveLoadScene : SceneBase
         Slot.name = "SLOT";
         // Slot 20 is the auto-save slot and is built first at the top, so it takes
         // DummyButtons[0]; slots 1 to 19 follow, each 220 units lower.
-        SlotButton(20, 720, 30);
+        SlotButton(SaveData.SLOT_AUTO_SAVE, 720, 30);
         for (int i = 1; i < 20; i++)
         {
             SlotButton(i, 720, 30 + i * 220);
@@ -158,14 +158,14 @@ public class SaveLoadScene : SceneBase
             var obj = Game.FindRootObject("MainScene");
             if (obj != null)
             {
-                var acitveMainScene = obj.activeSelf;
+                var wasActive = obj.activeSelf;
                 // Briefly activates MainScene and then restores its earlier state before the save
                 // starts; if MainScene is not found, nothing is saved.
                 if (!obj.activeSelf)
                 {
                     obj.SetActive(true);
                 }
-                obj.SetActive(acitveMainScene);
+                obj.SetActive(wasActive);
                 // The common data is written only after the slot save completes, and only then
                 // does the screen close and show the toast.
                 SaveData.SaveSlot(slot, () =>
@@ -228,7 +228,7 @@ public class SaveLoadScene : SceneBase
         {
             key.ClearCursor();
             // The auto-save slot can be loaded but never saved to by hand.
-            if (SaveLoadMode == Mode.Save && slot != 20)
+            if (SaveLoadMode == Mode.Save && slot != SaveData.SLOT_AUTO_SAVE)
             {
                 SaveDialog(slot);
             }
@@ -244,7 +244,7 @@ public class SaveLoadScene : SceneBase
         button.gameObject.transform.parent = root.transform;
         SaveButtons.Add(button);
 
-        if (slot == 20)
+        if (slot == SaveData.SLOT_AUTO_SAVE)
         {
             var sprite = Game.NewSprite(x + 50, y + 50, "chrt_savepoint_auto", 31);
             sprite.gameObject.transform.parent = root.transform;
@@ -289,16 +289,16 @@ public class SaveLoadScene : SceneBase
 
             //未プレイだったチャプター名
             string next = "";
-            string nextlable;
+            string nextLabel;
 
             // A label missing from the whitelist, or a null label, falls back to a fixed string.
             if (meta.LastSaveLabelMeta != null && ChartSelectScene.SaveWhiteList.ContainsKey(meta.LastSaveLabelMeta))
             {
-                nextlable = meta.LastSaveLabelMeta;
+                nextLabel = meta.LastSaveLabelMeta;
             }
             else
             {
-                nextlable = StrList.getStr(3);
+                nextLabel = StrList.getStr(3);
             }
 
             // TryGetValue leaves next null when the label is missing or null, which triggers the
@@ -311,7 +311,7 @@ public class SaveLoadScene : SceneBase
 
             dobj = Game.NewText(x + 130 + 20, y + 80, 32, next, 22, new Rect(x + 130 + 20, y + 80, 300, 32), Color.cyan, Game.TextAlign.Left);
             dobj.transform.parent = root.transform;
-            dobj = Game.NewText(x + 130 + 50, y + 80 + 32, 32, nextlable, 20, new Rect(x + 130 + 50, y + 80 + 32, 300, 32), Color.cyan, Game.TextAlign.Left);
+            dobj = Game.NewText(x + 130 + 50, y + 80 + 32, 32, nextLabel, 20, new Rect(x + 130 + 50, y + 80 + 32, 300, 32), Color.cyan, Game.TextAlign.Left);
             dobj.transform.parent = root.transform;
             dobj = Game.NewText(x + 130 + 50, y + 80 + 64, 32, meta.LastMesMeta + "……", 20, new Rect(x + 130 + 50, y + 80 + 64, 300, 32), Color.yellow, Game.TextAlign.Left);
             dobj.transform.parent = root.transform;
@@ -320,7 +320,7 @@ public class SaveLoadScene : SceneBase
         {
             var color = Color.white;
             string name = "NO DATA";
-            if (slot == 20)
+            if (slot == SaveData.SLOT_AUTO_SAVE)
             {
                 name = "AUTO SAVE";
             }
