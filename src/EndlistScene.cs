@@ -22,16 +22,16 @@ public class EndlistScene : SceneBase
 			Game.ChangeScene("TitleScene", Game.SceneMode.Single);
 		};
 		back.SetPressedImage("b01_on");
-		int num = 0;
+		int count = 0;
 		// The gallery button appears once any of the global flags 160 to 232 is set.
 		for (int i = 160; i <= 232; i++)
 		{
 			if (SaveData.GetFlag(FlagType.Global, i))
 			{
-				num++;
+				count++;
 			}
 		}
-		if (num > 0)
+		if (count > 0)
 		{
 			gallery = Game.NewButton(1050f, 10f, "b20_off", 50f, null, true);
 			gallery.OnClicked = delegate
@@ -40,16 +40,16 @@ public class EndlistScene : SceneBase
 			};
 			gallery.SetPressedImage("b20_on");
 		}
-		num = 0;
+		count = 0;
 		for (int j = 27; j < 57; j++)
 		{
 			if (SaveData.GetFlag(FlagType.Global, j))
 			{
-				num++;
+				count++;
 			}
 		}
 		// When all 30 flags from 27 to 56 are set, flag 57 is set as well.
-		if (num >= 30)
+		if (count >= 30)
 		{
 			SaveData.SetFlag(FlagType.Global, 57, true);
 		}
@@ -145,25 +145,25 @@ public class EndlistScene : SceneBase
 	{
 	}
 
-	private void Jump(string flag)
+	private void Jump(string label)
 	{
-		MainScene.StartMain("gameover", flag, false, true);
+		MainScene.StartMain("gameover", label, false, true);
 	}
 
-	private Button noButton(string flag, int count)
+	private Button noButton(string label, int count)
 	{
 		// Nine icons to a row, 100 apart. Number 10 goes to x=190, y=410.
-		int num = 190 + (count - 1) % 9 * 100;
-		int num2 = 290 + 120 * ((count - 1) / 9);
-		Button button = Game.NewButton(num, num2, "end_list_icon_off", 40f, null, true);
+		int x = 190 + (count - 1) % 9 * 100;
+		int y = 290 + 120 * ((count - 1) / 9);
+		Button button = Game.NewButton(x, y, "end_list_icon_off", 40f, null, true);
 		button.OnClicked = delegate
 		{
-			Jump(flag);
+			Jump(label);
 		};
 		button.SetPressedImage("end_list_icon_on");
 		// Two digit sprites: number 27 gives "end_list_no_02" and "end_list_no_07".
-		SpriteBase spriteBase = Game.NewSprite(num + 22, num2 + 71, "end_list_no_0" + count / 10, 41f);
-		spriteBase = Game.NewSprite(num + 50, num2 + 71, "end_list_no_0" + count % 10, 41f);
+		SpriteBase spriteBase = Game.NewSprite(x + 22, y + 71, "end_list_no_0" + count / 10, 41f);
+		spriteBase = Game.NewSprite(x + 50, y + 71, "end_list_no_0" + count % 10, 41f);
 		return button;
 	}
 }
