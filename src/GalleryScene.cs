@@ -13,9 +13,9 @@ public class GalleryScene : SceneBase
 	private List<GameObject> imageSprite = new List<GameObject>();
 
 	/// <summary>
-	/// One button per page; must match PAGE_MAX and the page bounds used in OnFlick.
+	/// One button per page; the page bounds used in OnFlick must match PAGE_MAX.
 	/// </summary>
-	private Button[] pageButton = new Button[7];
+	private Button[] pageButton = new Button[PAGE_MAX];
 
 	private GameObject tama;
 
@@ -49,7 +49,7 @@ public class GalleryScene : SceneBase
 		{
 			"\r\n"
 		}, StringSplitOptions.None);
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < PAGE_MAX; i++)
 		{
 			int p = i;
 			Button button3 = Game.NewButton(370 + 80 * i, 650f, "p02", 30f, null, true);
@@ -120,7 +120,7 @@ public class GalleryScene : SceneBase
 		{
 			return;
 		}
-		List<Button> list = new List<Button>();
+		List<Button> buttons = new List<Button>();
 		key.ClearCursor();
 		foreach (GameObject item in imageSprite)
 		{
@@ -164,7 +164,7 @@ public class GalleryScene : SceneBase
 							};
 						}
 					};
-					list.Add(btn);
+					buttons.Add(btn);
 					if (key.target == null)
 					{
 						key.FirstTarget = btn.gameObject;
@@ -187,10 +187,10 @@ public class GalleryScene : SceneBase
 		{
 			iTween.MoveTo(tama, tama.Pos3(370 + 80 * page, 650f), 1f / 3f);
 		}
-		list.AddRange(pageButton);
-		KeyInput.SetAutoOrder(list.ToArray(), 1f, 10f, 200f, 200f);
+		buttons.AddRange(pageButton);
+		KeyInput.SetAutoOrder(buttons.ToArray(), 1f, 10f, 200f, 200f);
 		// Locked pages have no thumbnails, so the first page button is picked then.
-		key.FirstTarget = list[0].gameObject;
+		key.FirstTarget = buttons[0].gameObject;
 		// Frees textures of the thumbnails destroyed above.
 		Resources.UnloadUnusedAssets();
 	}
