@@ -40,18 +40,18 @@ public class KeylistScene : SceneBase
 
             // Each line must hold at least three comma-separated fields, or indexing fields 1 and
             // 2 throws; a trailing empty line fails the same way.
-            var _str = new string[] { };
+            var fields = new string[] { };
             if (GameInitialize.Lang == GameInitialize.Language.ja)
             {
-                _str = text.Split(new string[] { "," }, System.StringSplitOptions.None);
+                fields = text.Split(new string[] { "," }, System.StringSplitOptions.None);
             }
             else
             {
-                _str = text.Split(new[] { ',' });
+                fields = text.Split(new[] { ',' });
             }
             // Field 1 is the title and field 2 the body; field 0 is never read.
-            messageContent.Add(_str[1]);
-            contentList.Add(_str[2]);
+            messageContent.Add(fields[1]);
+            contentList.Add(fields[2]);
         }
         {
             //背景
