@@ -1479,18 +1479,17 @@ public class MainScene : SceneBase
                             x = int.Parse(param[2]);
                             y = int.Parse(param[3]);
 
-                            GameObject obj = bgBack.gameObject;
-                            GameObject ut = obj;
-                            if (ut != null)
+                            GameObject bg = bgBack.gameObject;
+                            if (bg != null)
                             {
-                                Vector3 pos = ut.Pos3(x, y);
+                                Vector3 pos = bg.Pos3(x, y);
 
                                 if (body == "FadeTo")
                                 {
                                     // For FadeTo and RotateTo, the fourth argument (y) is used as
                                     // the target alpha or angle, not as a position.
                                     float a = y;
-                                    iTween.FadeTo(ut, iTween.Hash("a", a, "time", time));
+                                    iTween.FadeTo(bg, iTween.Hash("a", a, "time", time));
                                 }
                                 else if (body == "MoveTo")
                                 {
@@ -1498,15 +1497,15 @@ public class MainScene : SceneBase
                                     // y pointing down, into world coordinates on a 1280x720 screen
                                     // centred at the origin. For example, x=0 on a 400-wide sprite
                                     // gives -640 + 200 = -440.
-                                    pos.x = -640f + (ut.Width() / 2f) + x;
-                                    pos.y = 360f - (ut.Height() / 2f) - y;
-                                    pos.z = ut.Z();
-                                    iTween.MoveTo(ut, iTween.Hash("x", pos.x, "y", pos.y, "time", time, "easeType", iTween.EaseType.easeOutCubic));
+                                    pos.x = -640f + (bg.Width() / 2f) + x;
+                                    pos.y = 360f - (bg.Height() / 2f) - y;
+                                    pos.z = bg.Z();
+                                    iTween.MoveTo(bg, iTween.Hash("x", pos.x, "y", pos.y, "time", time, "easeType", iTween.EaseType.easeOutCubic));
                                 }
                                 else if (body == "RotateTo")
                                 {
                                     float r = y;
-                                    iTween.RotateTo(ut, iTween.Hash("y", r, "time", time));
+                                    iTween.RotateTo(bg, iTween.Hash("y", r, "time", time));
                                 }
                             }
                         }
@@ -1516,28 +1515,28 @@ public class MainScene : SceneBase
                             x = int.Parse(param[2]);
                             y = int.Parse(param[3]);
 
-                            GameObject obj = bustSprite[index];
-                            GameObject ut = bustSprite[index].transform.Find("BODY").gameObject;
-                            if (ut != null)
+                            GameObject holder = bustSprite[index];
+                            GameObject image = bustSprite[index].transform.Find("BODY").gameObject;
+                            if (image != null)
                             {
-                                Vector3 pos = ut.Pos3(x, y);
+                                Vector3 pos = image.Pos3(x, y);
 
                                 if (body == "FadeTo")
                                 {
                                     float a = y;
-                                    iTween.FadeTo(obj, iTween.Hash("a", a, "time", time));
+                                    iTween.FadeTo(holder, iTween.Hash("a", a, "time", time));
                                 }
                                 else if (body == "MoveTo")
                                 {
-                                    pos.x = -640f + (ut.Width() / 2f) + x;
-                                    pos.y = 360f - (ut.Height() / 2f) - y;
-                                    pos.z = ut.Z();
-                                    iTween.MoveTo(ut, iTween.Hash("x", pos.x, "y", pos.y, "time", time, "easeType", iTween.EaseType.easeOutCubic));
+                                    pos.x = -640f + (image.Width() / 2f) + x;
+                                    pos.y = 360f - (image.Height() / 2f) - y;
+                                    pos.z = image.Z();
+                                    iTween.MoveTo(image, iTween.Hash("x", pos.x, "y", pos.y, "time", time, "easeType", iTween.EaseType.easeOutCubic));
                                 }
                                 else if (body == "RotateTo")
                                 {
                                     float r = y;
-                                    iTween.RotateTo(obj, iTween.Hash("y", r, "time", time));
+                                    iTween.RotateTo(holder, iTween.Hash("y", r, "time", time));
                                 }
                             }
                         }
