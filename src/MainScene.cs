@@ -1660,7 +1660,7 @@ public class MainScene : SceneBase
             }
             Button but = Game.NewButton(189f, h + 128 * i, "select_bar_off", 563, text, true);
             dialogList.Add(but.gameObject);
-            int val = i;
+            int choice = i;
             but.OnClicked = () =>
             {
                 if (!but.Enabled)
@@ -1687,7 +1687,7 @@ public class MainScene : SceneBase
                     }
                 }
                 dialogList.Clear();
-                Cmp = val;
+                Cmp = choice;
                 key.ClearCursor();
                 key.FirstTarget = null;
                 // A waiting time above zero blocks Operate, and CheckSavable returns false, until
@@ -1698,8 +1698,8 @@ public class MainScene : SceneBase
             buttons.Add(but);
             // Adds the badges for this choice. It returns true when the choice must be locked: its
             // text is removed and it no longer takes clicks.
-            bool have = KeySelectButton(but, visible);
-            if (have && but.Text != null)
+            bool locked = KeySelectButton(but, visible);
+            if (locked && but.Text != null)
             {
                 UnityEngine.Object.Destroy(but.Text);
                 but.Enabled = false;
@@ -1721,16 +1721,16 @@ public class MainScene : SceneBase
     /// </summary>
     bool KeySelectButton(SpriteBase btn, string str)
     {
-        bool f = false;
+        bool locked = false;
 
-        String[] vs = str.Split('&');
-        foreach (string v in vs)
+        String[] rules = str.Split('&');
+        foreach (string rule in rules)
         {
-            if (v.StartsWith("d"))
+            if (rule.StartsWith("d"))
             {
-                int val = int.Parse(v.Substring(1));
+                int flag = int.Parse(rule.Substring(1));
 
-                if (SaveData.GetFlag(FlagType.Global, val))
+                if (SaveData.GetFlag(FlagType.Global, flag))
                 {
 
                     Vector2 pos = btn.gameObject.Pos2(btn.gameObject.transform.position);
@@ -1742,13 +1742,13 @@ public class MainScene : SceneBase
                     return false;
                 }
             }
-            else if (v.StartsWith("f"))
+            else if (rule.StartsWith("f"))
             {
-                int val = int.Parse(v.Substring(1));
+                int flag = int.Parse(rule.Substring(1));
 
-                if (!SaveData.GetFlag(FlagType.Global, val))
+                if (!SaveData.GetFlag(FlagType.Global, flag))
                 {
-                    f = true;
+                    locked = true;
                     break;
                 }
             }
@@ -1756,7 +1756,7 @@ public class MainScene : SceneBase
         int i = 0;
         {
             float z = -btn.gameObject.Z() + 1f;
-            if (f)
+            if (locked)
             {
                 Vector2 pos = btn.gameObject.Pos2(btn.gameObject.transform.position);
                 pos.x += (btn.Width() - 64) / 2;
@@ -1764,18 +1764,18 @@ public class MainScene : SceneBase
                 var b = Game.NewSprite(pos.x, pos.y, "select_e01", z, false, false, true);
                 dialogList.Add(b.gameObject);
             }
-            foreach (string v in vs)
+            foreach (string rule in rules)
             {
-                if (v.StartsWith("f"))
+                if (rule.StartsWith("f"))
                 {
-                    int val = int.Parse(v.Substring(1));
+                    int flag = int.Parse(rule.Substring(1));
 
 
-                    if (val >= CMP_P)
+                    if (flag >= CMP_P)
                     {
                         continue;
                     }
-                    string filename = SaveData.GetFlag(FlagType.Global, val) ? "select_e02_on" : "select_e02_off";
+                    string filename = SaveData.GetFlag(FlagType.Global, flag) ? "select_e02_on" : "select_e02_off";
                     Vector2 pos = btn.gameObject.Pos2(btn.gameObject.transform.position);
                     // Each "f" flag gets a badge 48 units further left, plus two digit sprites for
                     // its number. Flag 37 draws "chrt_el3" and "chrt_el7". The position counter i
@@ -1785,15 +1785,15 @@ public class MainScene : SceneBase
                     var b = Game.NewSprite(pos.x, pos.y, filename, z + i, false, false, true);
                     dialogList.Add(b.gameObject);
 
-                    b = Game.NewSprite(pos.x + 18, pos.y + 11, "chrt_el" + val / 10, z + 1f + i, false, false, true);
+                    b = Game.NewSprite(pos.x + 18, pos.y + 11, "chrt_el" + flag / 10, z + 1f + i, false, false, true);
                     dialogList.Add(b.gameObject);
-                    b = Game.NewSprite(pos.x + 31, pos.y + 11, "chrt_el" + val % 10, z + 1f + i, false, false, true);
+                    b = Game.NewSprite(pos.x + 31, pos.y + 11, "chrt_el" + flag % 10, z + 1f + i, false, false, true);
                     dialogList.Add(b.gameObject);
                 }
                 i++;
             }
 
-            return f;
+            return locked;
         }
     }
 
