@@ -1807,7 +1807,7 @@ public class MainScene : SceneBase
         SaveData.PutLabel(label, SaveData.IsSecretMode() ? 2 : 1);
         // operating is switched off while the file is loaded and put back afterwards, so a jump
         // made inside Operate carries on running.
-        bool op = operating;
+        bool wasOperating = operating;
         operating = false;
         savable = false;
         if (script.FileName != scriptName)
@@ -1823,7 +1823,7 @@ public class MainScene : SceneBase
         {
             Index = 0;
         }
-        operating = op;
+        operating = wasOperating;
     }
 
     /// <summary>
@@ -1880,10 +1880,10 @@ public class MainScene : SceneBase
     /// <summary>
     /// Returns the script index of the line that ends a branch. The search starts at the line after
     /// Index and counts nested If/EndIf pairs, so an inner EndIf does not end the outer branch.
-    /// With f true (the If condition failed), it stops at the first Else or EndIf at depth zero.
-    /// With f false (an Else reached after the true branch ran), it stops only at EndIf.
+    /// With stopAtElse true (the If condition failed), it stops at the first Else or EndIf at depth zero.
+    /// With stopAtElse false (an Else reached after the true branch ran), it stops only at EndIf.
     /// </summary>
-    int FindLine(bool f)
+    int FindLine(bool stopAtElse)
     {
         int index = 0;
         int nest = 0;
@@ -1905,7 +1905,7 @@ public class MainScene : SceneBase
                 // Index++ and carries on with the line after it, so that marker line is never run.
                 // Landing past an Else this way means the else branch runs without the Else
                 // command ever jumping away.
-                if (nest == 0 && (body == "EndIf" || (body == "Else" && f != false)))
+                if (nest == 0 && (body == "EndIf" || (body == "Else" && stopAtElse != false)))
                 {
                     index = i;
                     break;
