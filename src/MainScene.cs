@@ -1967,42 +1967,42 @@ public class MainScene : SceneBase
             z = -(int)buttonMenu.gameObject.Z() - 21;
         }
 
-        var s = new GameObject();
-        s.name = "" + slot;
-        s.transform.parent = GameObject.Find("MainScene/SLOT").transform;
-        s.AddComponent<SpriteBase>();
-        var b = Game.NewSprite(x, y, path, z, false, false, true);
-        b.transform.parent = s.transform;
-        b.name = "BODY";
-        bustSprite[slot] = s;
+        var holder = new GameObject();
+        holder.name = "" + slot;
+        holder.transform.parent = GameObject.Find("MainScene/SLOT").transform;
+        holder.AddComponent<SpriteBase>();
+        var image = Game.NewSprite(x, y, path, z, false, false, true);
+        image.transform.parent = holder.transform;
+        image.name = "BODY";
+        bustSprite[slot] = holder;
         charaNum[slot] = number;
-        Vector3 roll = s.transform.position;
+        Vector3 roll = holder.transform.position;
         // Direction 1-4 starts the holder off screen (right, bottom, left, top) and moves it back
         // to where it was over time*0.1 s. Skip mode shows it in place at once.
         if (direction != 0 && speed != Speed.Skip)
         {
             if (direction == 1)
             {
-                s.transform.position = new Vector3(640, roll.y, roll.z);
+                holder.transform.position = new Vector3(640, roll.y, roll.z);
             }
             if (direction == 2)
             {
-                s.transform.position = new Vector3(roll.x, -360, roll.z);
+                holder.transform.position = new Vector3(roll.x, -360, roll.z);
             }
             if (direction == 3)
             {
-                s.transform.position = new Vector3(-640, roll.y, roll.z);
+                holder.transform.position = new Vector3(-640, roll.y, roll.z);
             }
             if (direction == 4)
             {
-                s.transform.position = new Vector3(roll.x, 360, roll.z);
+                holder.transform.position = new Vector3(roll.x, 360, roll.z);
             }
-            iTween.MoveTo(s, roll, 0.1f * time);
+            iTween.MoveTo(holder, roll, 0.1f * time);
         }
         if (fade != 0 && speed != Speed.Skip)
         {
-            b.gameObject.SetAlpha(0);
-            iTween.FadeTo(b.gameObject, iTween.Hash("alpha", 1, "time", 0.1f * fade));
+            image.gameObject.SetAlpha(0);
+            iTween.FadeTo(image.gameObject, iTween.Hash("alpha", 1, "time", 0.1f * fade));
         }
     }
 
@@ -2012,7 +2012,7 @@ public class MainScene : SceneBase
     /// </summary>
     void ImgBustOff(int slot, int fade, int direction, int time)
     {
-        GameObject o = bustSprite[slot];
+        GameObject holder = bustSprite[slot];
         if (bustSprite[slot] != null)
         {
             if (speed == Speed.Skip || (fade == 0 && direction == 0))
@@ -2044,34 +2044,32 @@ public class MainScene : SceneBase
                 }
                 if (direction != 0)
                 {
-                    float x = o.X();
-                    float y = o.Y();
                     float mx = 0f;
                     float my = 0f;
-                    GameObject ut = bustSprite[slot].transform.Find("BODY").gameObject;
+                    GameObject image = bustSprite[slot].transform.Find("BODY").gameObject;
                     if (direction == 1)
                     {
                         // Slides out the opposite way to the entry in ImgBust: direction 1 leaves
                         // to the left, 3 to the right, 2 downward and 4 upward.
-                        mx = -640f - ut.Width();
-                        my = o.Y();
+                        mx = -640f - image.Width();
+                        my = holder.Y();
                     }
                     if (direction == 2)
                     {
-                        mx = o.X();
-                        my = -360f - ut.Height();
+                        mx = holder.X();
+                        my = -360f - image.Height();
                     }
                     if (direction == 3)
                     {
-                        mx = 640f + ut.Width();
-                        my = o.Y();
+                        mx = 640f + image.Width();
+                        my = holder.Y();
                     }
                     if (direction == 4)
                     {
-                        mx = o.X();
-                        my = 360f + ut.Height();
+                        mx = holder.X();
+                        my = 360f + image.Height();
                     }
-                    iTween.MoveTo(o, new Vector3(mx, my, o.Z()), 0.1f * time);
+                    iTween.MoveTo(holder, new Vector3(mx, my, holder.Z()), 0.1f * time);
                 }
             }
         }
