@@ -130,7 +130,7 @@ public class MainScene : SceneBase
 
     public bool LoadFlag = false;
 
-    static System.Random r = new System.Random();
+    static System.Random random = new System.Random();
 
     public static void StartMain(string script, string label, bool isLoad = false, bool isBad = false)
     {
@@ -2160,7 +2160,7 @@ public class MainScene : SceneBase
                 string path = ViewController.EYE_PATH[number][eye];
                 string path2 = ViewController.EYE_PATH[number][shutEye];
                 spr.SetAnimation(0, path, path2);
-                spr.TimingArray = new int[]{ 50 + r.Next(60), 4, 50 + r.Next(60), 4, 10 + r.Next(3), 4 } ;
+                spr.TimingArray = new int[]{ 50 + random.Next(60), 4, 50 + random.Next(60), 4, 10 + random.Next(3), 4 } ;
             }
             else
             {
