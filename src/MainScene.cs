@@ -2213,31 +2213,31 @@ public class MainScene : SceneBase
         }
         if (type == 1)
         {
-            SpriteBase sb = spr.GetComponent<SpriteBase>();
-            sb.OnUpdate = () =>
+            SpriteBase spriteBase = spr.GetComponent<SpriteBase>();
+            spriteBase.OnUpdate = () =>
             {
                 if (spr == null)
                 {
-                    sb.OnUpdate = null;
+                    spriteBase.OnUpdate = null;
                     return;
                 }
 
-                float n = (float)((float)(velocity * 0.01f) * Math.Abs(Time.time / 2f * speed * 0.01f % 100 + (Time.frameCount / 2f * speed * 0.01f % 100f - 100f)));
-                spr.transform.localPosition = new Vector3(x ? n : 0, y ? n : 0, 0);
+                float offset = velocity * 0.01f * Math.Abs(Time.time / 2f * speed * 0.01f % 100 + (Time.frameCount / 2f * speed * 0.01f % 100f - 100f));
+                spr.transform.localPosition = new Vector3(x ? offset : 0, y ? offset : 0, 0);
             };
         }
         else if (type == 2)
         {
-            SpriteBase sb = spr.GetComponent<SpriteBase>();
+            SpriteBase spriteBase = spr.GetComponent<SpriteBase>();
             float deltaTime = 0f;
-            sb.OnUpdate = () =>
+            spriteBase.OnUpdate = () =>
                 {
                     deltaTime += Time.deltaTime;
                     // One full cycle takes speed/10 seconds, and the sway's radius is velocity. A
                     // speed of 0 gives a division by zero.
-                    float x2 = (float)(Math.Cos(10f * deltaTime * Math.PI * 2f / speed) * (float)velocity);
-                    float y2 = (float)(Math.Sin(10f * deltaTime * Math.PI * 2f / speed) * (float)velocity);
-                    spr.transform.localPosition = new Vector3(x ? x2 : 0, y ? y2 : 0, 0);
+                    float offsetX = (float)(Math.Cos(10f * deltaTime * Math.PI * 2f / speed) * (float)velocity);
+                    float offsetY = (float)(Math.Sin(10f * deltaTime * Math.PI * 2f / speed) * (float)velocity);
+                    spr.transform.localPosition = new Vector3(x ? offsetX : 0, y ? offsetY : 0, 0);
                 };
         }
         else if (type == 3)
