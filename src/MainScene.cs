@@ -2627,7 +2627,7 @@ public class MainScene : SceneBase
         SaveData.Slot.LastMes = temp.Substring(0, (cutLen));
     }
 
-    static Action iu = null;
+    static Action changeToTitle = null;
     /// <summary>
     /// Common data is saved before going back to the title screen.
     /// </summary>
@@ -2635,13 +2635,13 @@ public class MainScene : SceneBase
     {
         SoundController.StopBGM();
         SoundController.StopVoice();
-        if (iu == null)
+        if (changeToTitle == null)
         {
-            iu = () =>
+            changeToTitle = () =>
             {
                 Game.ChangeScene("TitleScene", Game.SceneMode.Single);
             };
         }
-        SaveData.SaveCommon(iu);
+        SaveData.SaveCommon(changeToTitle);
     }
 }
