@@ -1604,7 +1604,7 @@ public class MainScene : SceneBase
         StartCoroutine(Game.Delay(0.5f, delegate ()
         {
             Save();
-            SaveData.SaveSlot(20, delegate ()
+            SaveData.SaveSlot(SaveData.SLOT_AUTO_SAVE, delegate ()
             {
                 SaveData.SaveCommon(() =>
                 {
@@ -2508,11 +2508,11 @@ public class MainScene : SceneBase
         Save();
         StartCoroutine(Game.CloseWaitDialog(() =>
         {
-            SaveData.SaveSlot(20, delegate ()
+            SaveData.SaveSlot(SaveData.SLOT_AUTO_SAVE, delegate ()
             {
                 SaveData.SaveCommon(() =>
                 {
-                    SaveData.LoadSlot(20, delegate ()
+                    SaveData.LoadSlot(SaveData.SLOT_AUTO_SAVE, delegate ()
                     {
                         MainScene.StartMain(string.Empty, string.Empty, true, SaveData.Slot.FromBadEnd);
                     }, false);
