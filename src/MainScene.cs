@@ -1771,7 +1771,7 @@ public class MainScene : SceneBase
                     int flag = int.Parse(rule.Substring(1));
 
 
-                    if (flag >= CMP_P)
+                    if (flag >= 100)
                     {
                         continue;
                     }
@@ -2496,7 +2496,7 @@ public class MainScene : SceneBase
             }
 
             count++;
-            if (count % CMP_P == 0)
+            if (count % 100 == 0)
             {
                 yield return null;
             }
