@@ -1817,7 +1817,7 @@ public class MainScene : SceneBase
 
         if (script.LabelList.ContainsKey(label))
         {
-            Index = (int)script.LabelList[label];
+            Index = script.LabelList[label];
         }
         else
         {
