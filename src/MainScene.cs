@@ -741,11 +741,11 @@ public class MainScene : SceneBase
                     {
                         // The first argument is the number of choices. Select then gives one text
                         // per choice. SelectLimited gives pairs of text and a visibility rule, so
-                        // it has 2*num arguments after the count.
-                        int num = int.Parse(param[0]);
+                        // it has 2*count arguments after the count.
+                        int count = int.Parse(param[0]);
                         String[] args = new String[param.Length - 1];
                         Array.Copy(param, 1, args, 0, param.Length - 1);
-                        SelectButton(num, args, body == "SelectLimited");
+                        SelectButton(count, args, body == "SelectLimited");
                         savable = true;
                         break;
                     }
@@ -942,10 +942,10 @@ public class MainScene : SceneBase
                         int slot = int.Parse(param[0]);
                         SaveData.Slot.ImgBust[slot] = str;
                         if (chapterSkip) { return; }
-                        Transform bg = SSView.transform.Find("SLOT" + slot);
-                        if (bg != null)
+                        Transform previous = SSView.transform.Find("SLOT" + slot);
+                        if (previous != null)
                         {
-                            UnityEngine.Object.Destroy(bg.gameObject);
+                            UnityEngine.Object.Destroy(previous.gameObject);
                         }
                         // Depth grows by slot: slot 0 gets 20, slot 3 gets 80. Slot 9 is the
                         // exception and is placed just in front of the menu button, above the UI.
@@ -971,10 +971,10 @@ public class MainScene : SceneBase
                         int slot = int.Parse(param[0]);
                         SaveData.Slot.ImgBust[slot] = str;
                         if (chapterSkip) { return; }
-                        Transform bg = SSView.transform.Find("SLOT" + slot);
-                        if (bg != null)
+                        Transform previous = SSView.transform.Find("SLOT" + slot);
+                        if (previous != null)
                         {
-                            UnityEngine.Object.Destroy(bg.gameObject);
+                            UnityEngine.Object.Destroy(previous.gameObject);
                         }
                     }
                     else if (body == "ImgBust")
@@ -1303,8 +1303,8 @@ public class MainScene : SceneBase
                     }
                     else if (body == "CmpS")
                     {
-                        int num = int.Parse(param[0]);
-                        bool onoff = SaveData.GetFlag(FlagType.Local, num);
+                        int flag = int.Parse(param[0]);
+                        bool onoff = SaveData.GetFlag(FlagType.Local, flag);
                         if (onoff)
                         {
                             Cmp = 1;
@@ -1324,8 +1324,8 @@ public class MainScene : SceneBase
                     }
                     else if (body == "CmpC")
                     {
-                        int num = int.Parse(param[0]);
-                        bool onoff = SaveData.GetFlag(FlagType.Global, num);
+                        int flag = int.Parse(param[0]);
+                        bool onoff = SaveData.GetFlag(FlagType.Global, flag);
                         if (onoff)
                         {
                             Cmp = 1;
@@ -1619,14 +1619,14 @@ public class MainScene : SceneBase
     /// Builds the choice buttons and stops the script until one is picked. The pick sets Cmp to the
     /// choice index, starting at 0, and the script resumes 1 s later.
     /// </summary>
-    void SelectButton(int num, String[] args, bool limited)
+    void SelectButton(int count, String[] args, bool limited)
     {
         operating = false;
         SpeedNormal();
 
         List<Button> buttons = new List<Button>();
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < count; i++)
         {
             string text;
             string visible;
@@ -1642,7 +1642,7 @@ public class MainScene : SceneBase
             }
             // The buttons are 128 units apart and centred on the screen. For 3 choices h is 168,
             // so the tops are at 168, 296 and 424.
-            int h = 360 - 64 * num;
+            int h = 360 - 64 * count;
             SpriteBase buttonBack = Game.NewSprite(189f, h + 128 * i, "select_bar_u01_1", 562, false, false, true);
             buttonBack.SetAnimation(20, "select_bar_u01_1", "select_bar_u01_2", "select_bar_u01_3", "select_bar_u01_4", "select_bar_u01_3", "select_bar_u01_2");
             dialogList.Add(buttonBack.gameObject);
@@ -1709,7 +1709,7 @@ public class MainScene : SceneBase
             iTween.FadeTo(but.gameObject, iTween.Hash("alpha", 1, "time", 1f));
         }
         KeyInput.SetAutoOrder(buttons.ToArray());
-        // buttons[0] throws when num is 0, so Select must name at least one choice.
+        // buttons[0] throws when count is 0, so Select must name at least one choice.
         key.FirstTarget = buttons[0].gameObject;
         operating = false;
     }
@@ -2315,10 +2315,10 @@ public class MainScene : SceneBase
         Game.ChangeScene("BacklogScene", Game.SceneMode.Overlay);
         AddSceneChangeTask(() =>
         {
-            GameObject bl = GameObject.Find("BacklogScene");
-            if (bl != null)
+            GameObject backlog = GameObject.Find("BacklogScene");
+            if (backlog != null)
             {
-                bl.GetComponent<BacklogScene>().ShowLog(backLogList.ToArray(), this);
+                backlog.GetComponent<BacklogScene>().ShowLog(backLogList.ToArray(), this);
                 Hide();
             }
         });
