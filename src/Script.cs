@@ -38,7 +38,7 @@ public class Script {
 	/// keeps the last index in LabelList, but every occurrence is added to LabelIndex and
 	/// LabelTitle.
 	/// </summary>
-	public void Parce(List<string> lines) {
+	public void Parse(List<string> lines) {
 		Data.Clear();
 		LabelList.Clear();
 		LabelIndex.Clear();
@@ -72,7 +72,7 @@ public class Script {
 		}
 		// Lines are split only on CRLF. A file with bare LF line endings becomes a single line.
 		List<string> lines = new List<string>(scriptText.text.Split(new string[]{ "\r\n" },StringSplitOptions.None));
-		Parce(lines);
+		Parse(lines);
 		FileName = script;
 	}
 

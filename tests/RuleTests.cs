@@ -122,7 +122,7 @@ public class RuleTests
 		// Puts the lines in place of the running script and advances the runner from its first line.
 		static void Run(MainScene m, params string[] lines)
 		{
-			((Script)Get(m, "script")).Parce(lines.ToList());
+			((Script)Get(m, "script")).Parse(lines.ToList());
 			m.GetType().GetField("Index", All).SetValue(m, -1);
 			m.Operate();
 		}
@@ -307,11 +307,11 @@ public class RuleTests
 	public class DataRules
 	{
 		[Fact]
-		public void ScriptParceIndexesLabels()
+		public void ScriptParseIndexesLabels()
 		{
 			Application.dataPath = GameDriver.Src;
 			Script s = new Script();
-			s.Parce(new List<string> { "#L(A)", "text", "#L(B(x))", " #L(C)", "#L(A)" });
+			s.Parse(new List<string> { "#L(A)", "text", "#L(B(x))", " #L(C)", "#L(A)" });
 			Assert.Equal(5, s.Data.Count);
 			Assert.Equal(4, s.LabelList["A"]);
 			Assert.Equal(2, s.LabelList["B(x)"]);
