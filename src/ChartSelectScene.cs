@@ -4,7 +4,7 @@ using UnityEngine;
 public class ChartSelectScene : SceneBase {
 	/// <summary>
 	/// One label file per chart node, in the same order as SCRIPT_NAME; the index of a file becomes
-	/// the chart title index in LoadCurrentpoint.
+	/// the chart title index in LoadCurrentPoint.
 	/// </summary>
 	public static readonly string[] LABEL_FILE = {
 		"Clist00",
@@ -71,7 +71,7 @@ public class ChartSelectScene : SceneBase {
 	public override void SceneStart()
 	{
 		base.SceneStart();
-		LoadCurrentpoint();
+		LoadCurrentPoint();
 		Game.NewSprite(0f, 0f, "menu_back", 0f);
 		Button back = Game.NewButton(10f, 10f, "b01_off", 50f, null, true);
 		back.OnClicked = delegate
@@ -150,7 +150,7 @@ public class ChartSelectScene : SceneBase {
 	/// Runs only while the map is empty, so a second call costs nothing. A missing resource or a
 	/// line with no tab would throw here.
 	/// </summary>
-	public static void LoadCurrentpoint()
+	public static void LoadCurrentPoint()
 	{
 		if (CurrentPoint.Count != 0)
 		{
@@ -285,10 +285,10 @@ public class ChartSelectScene : SceneBase {
 			chartElements.Add(spriteBase);
 			key.FirstTarget = button.gameObject;
 		}
-		ex = ((x + button.Width() <= ex) ? ex : ((float)(x + button.Width())));
-		ey = ((y + button.Height() <= ey) ? ey : ((float)(y + button.Height())));
-		sx = ((x >= sx) ? sx : ((float)x));
-		sy = ((y >= sy) ? sy : ((float)y));
+		ex = ((x + button.Width() <= ex) ? ex : (x + button.Width()));
+		ey = ((y + button.Height() <= ey) ? ey : (y + button.Height()));
+		sx = ((x >= sx) ? sx : x);
+		sy = ((y >= sy) ? sy : y);
 		return button;
 	}
 

@@ -34,7 +34,7 @@ public class SplashScene : SceneBase
             });
         };
 
-        ChartSelectScene.LoadCurrentpoint();
+        ChartSelectScene.LoadCurrentPoint();
         // Each logo calls the next one when it ends; the English build adds an extra logo that is
         // loaded as a resource.
         StartCoroutine(Logo("logo_large", () =>
