@@ -1647,7 +1647,7 @@ public class MainScene : SceneBase
             buttonBack.SetAnimation(20, "select_bar_u01_1", "select_bar_u01_2", "select_bar_u01_3", "select_bar_u01_4", "select_bar_u01_3", "select_bar_u01_2");
             dialogList.Add(buttonBack.gameObject);
 
-            if (GameInitialize.Lang == 0)
+            if (GameInitialize.Lang == GameInitialize.Language.ja)
             {
                 // Script text uses "@s" for a full-width space. "@c" becomes a comma only when
                 // Lang is 0.
@@ -2610,21 +2610,21 @@ public class MainScene : SceneBase
     {
         SaveData.Slot.Index = lastIndex;
         SaveData.Slot.ScriptName = script.FileName;
-        string temp = message.LastMes;
-        if (GameInitialize.Lang == 0)
+        string lastMes = message.LastMes;
+        if (GameInitialize.Lang == GameInitialize.Language.ja)
         {
             // The pattern is one character class. It removes whitespace and also the literal
             // characters '*' and '|'.
-            temp = Regex.Replace(temp, @"[\s*|\n*|\r*]", "");
-            temp = Regex.Replace(temp, @"[\s*|\n*|\r*]", "");
+            lastMes = Regex.Replace(lastMes, @"[\s*|\n*|\r*]", "");
+            lastMes = Regex.Replace(lastMes, @"[\s*|\n*|\r*]", "");
         }
         else
         {
-            temp = Regex.Replace(temp, @"[\s*|\n*|\r*]", String.Empty);
+            lastMes = Regex.Replace(lastMes, @"[\s*|\n*|\r*]", String.Empty);
         }
         // Messages shorter than 15 characters are stored whole.
-        int cutLen = temp.Length >= 15 ? 15 : temp.Length;
-        SaveData.Slot.LastMes = temp.Substring(0, (cutLen));
+        int cutLen = lastMes.Length >= 15 ? 15 : lastMes.Length;
+        SaveData.Slot.LastMes = lastMes.Substring(0, (cutLen));
     }
 
     static Action changeToTitle = null;
