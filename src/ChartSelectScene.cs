@@ -117,7 +117,7 @@ public class ChartSelectScene : SceneBase {
 		// it.
 		StartCoroutine(Game.NextFrame(delegate
 		{
-			if (SaveLoadMode != 0)
+			if (SaveLoadMode != SaveLoadScene.Mode.Default)
 			{
 				// The black sprite, scaled to cover the screen, hides the chart until the next
 				// scene change removes it.
