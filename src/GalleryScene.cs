@@ -25,8 +25,8 @@ public class GalleryScene : SceneBase
 	{
 		base.SceneStart();
 		SpriteBase spriteBase = Game.NewSprite(0f, 0f, "menu_back", 0f);
-		Button button = Game.NewButton(10f, 10f, "b01_off", 50f, null, true);
-		button.OnClicked = delegate
+		Button back = Game.NewButton(10f, 10f, "b01_off", 50f, null, true);
+		back.OnClicked = delegate
 		{
 			// While a full image is open (bg set), all navigation is blocked.
 			if (!(bg != null))
@@ -34,16 +34,16 @@ public class GalleryScene : SceneBase
 				Game.ChangeScene("TitleScene", Game.SceneMode.Single);
 			}
 		};
-		button.SetPressedImage("b01_on");
-		Button button2 = Game.NewButton(1050f, 10f, "b21_off", 50f, null, true);
-		button2.OnClicked = delegate
+		back.SetPressedImage("b01_on");
+		Button endlist = Game.NewButton(1050f, 10f, "b21_off", 50f, null, true);
+		endlist.OnClicked = delegate
 		{
 			if (!(bg != null))
 			{
 				Game.ChangeScene("EndlistScene", Game.SceneMode.Single);
 			}
 		};
-		button2.SetPressedImage("b21_on");
+		endlist.SetPressedImage("b21_on");
 		TextAsset textAsset = Resources.Load<TextAsset>(StrList.getScriptFolder() + "/gallery");
 		list = textAsset.text.Split(new string[1]
 		{
@@ -52,8 +52,8 @@ public class GalleryScene : SceneBase
 		for (int i = 0; i < PAGE_MAX; i++)
 		{
 			int p = i;
-			Button button3 = Game.NewButton(370 + 80 * i, 650f, "p02", 30f, null, true);
-			button3.OnClicked = delegate
+			Button pageBtn = Game.NewButton(370 + 80 * i, 650f, "p02", 30f, null, true);
+			pageBtn.OnClicked = delegate
 			{
 				if (!(bg != null))
 				{
@@ -61,32 +61,32 @@ public class GalleryScene : SceneBase
 					ChangePage();
 				}
 			};
-			pageButton[i] = button3;
+			pageButton[i] = pageBtn;
 		}
 		tama = Game.NewSprite(370f, 650f, "p01", 31f).gameObject;
-		Button button4 = null;
-		Button button5 = null;
+		Button prevPage = null;
+		Button nextPage = null;
 		// Right flick means the previous page and left flick the next, matching a swipe.
-		button4 = Game.NewButton(260f, 650f, "ps_p03_off", 30f, null, true);
-		button4.SetPressedImage("ps_p03_on");
-		button5 = Game.NewButton(930f, 650f, "ps_p04_off", 30f, null, true);
-		button5.SetPressedImage("ps_p04_on");
-		if (button4 != null)
+		prevPage = Game.NewButton(260f, 650f, "ps_p03_off", 30f, null, true);
+		prevPage.SetPressedImage("ps_p03_on");
+		nextPage = Game.NewButton(930f, 650f, "ps_p04_off", 30f, null, true);
+		nextPage.SetPressedImage("ps_p04_on");
+		if (prevPage != null)
 		{
-			button4.OnClicked = delegate
+			prevPage.OnClicked = delegate
 			{
 				key.OnFlick(KeyInput.Direction.Right, 1);
 			};
-			button5.OnClicked = delegate
+			nextPage.OnClicked = delegate
 			{
 				key.OnFlick(KeyInput.Direction.Left, 1);
 			};
 		}
 		spriteBase = Game.NewSprite(440f, 10f, "l11", 50f);
-		key.ShortcutL1 = button4;
-		key.ShortcutR1 = button5;
-		key.ShortcutCancel = button;
-		key.ShortcutMenu = button2;
+		key.ShortcutL1 = prevPage;
+		key.ShortcutR1 = nextPage;
+		key.ShortcutCancel = back;
+		key.ShortcutMenu = endlist;
 		key.OnFlick = delegate(KeyInput.Direction dir, int num)
 		{
 			if (!(bg != null))
@@ -126,23 +126,23 @@ public class GalleryScene : SceneBase
 		{
 			UnityEngine.Object.Destroy(item);
 		}
-		int num = 1 + page * 12;
+		int entry = 1 + page * 12;
 		for (int i = 0; i < 3; i++)
 		{
 			for (int j = 0; j < 4; j++)
 			{
 				// Each line holds "flag,background index". A line that is too short or not a
 				// number makes this throw.
-				string[] array = this.list[num - 1].Split(',');
-				string tex = ViewController.BG_PATH[int.Parse(array[1])];
+				string[] fields = this.list[entry - 1].Split(',');
+				string tex = ViewController.BG_PATH[int.Parse(fields[1])];
 				GameObject gameObject = Game.NewSprite(170 + 240 * j, 148 + 150 * i, "gal_lock", 30f).gameObject;
 				imageSprite.Add(gameObject);
-				int flag = int.Parse(array[0]);
+				int flag = int.Parse(fields[0]);
 				if (SaveData.GetFlag(FlagType.Global, flag))
 				{
-					// Thumbnail names use two digits: num=7 gives "albumTmb_07". Numbers of 100 or
+					// Thumbnail names use two digits: entry=7 gives "albumTmb_07". Numbers of 100 or
 					// more would not fit this pattern.
-					Button btn = Game.NewButton(170 + 240 * j, 148 + 150 * i, "thumb/albumTmb_" + num / 10 + string.Empty + num % 10, 35f, null, true);
+					Button btn = Game.NewButton(170 + 240 * j, 148 + 150 * i, "thumb/albumTmb_" + entry / 10 + string.Empty + entry % 10, 35f, null, true);
 					btn.OnClicked = delegate
 					{
 						if (!(bg != null))
@@ -171,14 +171,14 @@ public class GalleryScene : SceneBase
 					}
 					imageSprite.Add(btn.gameObject);
 				}
-				num++;
+				entry++;
 				// Stops when the gallery lines run out, so the last page can be partly filled.
-				if (num > this.list.Length)
+				if (entry > this.list.Length)
 				{
 					break;
 				}
 			}
-			if (num > this.list.Length)
+			if (entry > this.list.Length)
 			{
 				break;
 			}
