@@ -36,12 +36,12 @@ public class SummaryScene : SceneBase
 
         Game.NewSprite(440, 0, "l18", 60);
         var back = Game.NewSprite(0, 0, "menu_back", 0);
-        var button0 = Game.NewButton(0, 10, "b01_off", 60);
-        button0.OnClicked = () =>
+        var backButton = Game.NewButton(0, 10, "b01_off", 60);
+        backButton.OnClicked = () =>
         {
             End();
         };
-        button0.SetPressedImage("b01_on");
+        backButton.SetPressedImage("b01_on");
 
         Game.NewButton(85, 110, "ctb_nl_off", 61);
         Game.NewButton(1105, 110, "ctb_nr_off", 61);
@@ -50,10 +50,10 @@ public class SummaryScene : SceneBase
         // "ctb_n1"+digit for 10-12, for example i = 11 gives "ctb_n12".
         for (var i = 0; i < 12; i++)
         {
-            var b = Game.NewButton(145 + 80 * i, 110, "ctb_n_off", 62);
-            ChapterButton.Add(b);
+            var tab = Game.NewButton(145 + 80 * i, 110, "ctb_n_off", 62);
+            ChapterButton.Add(tab);
             var index = i;
-            b.OnClicked = () =>
+            tab.OnClicked = () =>
             {
                 Debug.Log("ボタン押され" + index);
                 var count = 0;
@@ -62,11 +62,11 @@ public class SummaryScene : SceneBase
                 {
                     if (index == count)
                     {
-                        ((SpriteBase)ChapterButton[count]).SetTexture("ctb_n_on");
+                        ChapterButton[count].SetTexture("ctb_n_on");
                     }
                     else
                     {
-                        ((SpriteBase)ChapterButton[count]).SetTexture("ctb_n_off");
+                        ChapterButton[count].SetTexture("ctb_n_off");
                     }
                     count++;
                 }
