@@ -362,11 +362,11 @@ public class ChartDetailScene : SceneBase {
 		{
 			SpriteBase ch = Game.NewSprite(px + 130, py + 60, "chrt_greenline", 10);
 			scroll.Add(ch);
-			GameObject te;
-			te = Game.NewText(px + 140, py + 10, 20, date, 22, new Rect(px + 140, py + 10, 300, 25), Color.white, Game.TextAlign.Left);
-			scroll.Add(te);
-			te = Game.NewText(px + 140, py + 38, 20, label, 25, new Rect(px + 140, py + 10, 300, 25), Color.white, Game.TextAlign.Left);
-			scroll.Add(te);
+			GameObject text;
+			text = Game.NewText(px + 140, py + 10, 20, date, 22, new Rect(px + 140, py + 10, 300, 25), Color.white, Game.TextAlign.Left);
+			scroll.Add(text);
+			text = Game.NewText(px + 140, py + 38, 20, label, 25, new Rect(px + 140, py + 10, 300, 25), Color.white, Game.TextAlign.Left);
+			scroll.Add(text);
 		}
 		
 		if(null != label && label == SaveData.Slot.LastChartLabel)
@@ -390,37 +390,37 @@ public class ChartDetailScene : SceneBase {
 		// secret type.
 		if(secret == 1 && SaveData.GetFlag(FlagType.Global, 71))
 		{
-			string i;
+			string mark;
 			if(SaveData.GetLabel(label) == (int)ChartDB.Data.SecretTypeEnum.StubbornInsistence)
 			{
-				i = "chrt_element09";
+				mark = "chrt_element09";
 			}else
 			{
-				i = "chrt_element08";
+				mark = "chrt_element08";
 			}
-			SpriteBase ch = Game.NewSprite(px - 10, py - 10, i, 17);
+			SpriteBase ch = Game.NewSprite(px - 10, py - 10, mark, 17);
 			scroll.Add(ch);
 		}
 		ButtonList.Add(button);
 	}
 	
-	private void elementLine(int px, int py, int l, ChartNode c)
+	private void elementLine(int px, int py, int linkType, ChartNode below)
 	{
 		// Only link types 1 to 5 have line images; anything else draws nothing.
-		if(l <= 0 || l > 5)
+		if(linkType <= 0 || linkType > 5)
 		{
 			return ;
 		}
-		SpriteBase ch = Game.NewSprite(px + 40, py + 140 - 10, "chrt_line0" + l, 10);
+		SpriteBase ch = Game.NewSprite(px + 40, py + 140 - 10, "chrt_line0" + linkType, 10);
 		scroll.Add(ch);
 		
 		// A lock mark goes under the link when the node below has not been reached yet.
-		if(c != null && c.label != null && SaveData.GetLabel(c.label) == 0){
+		if(below != null && below.label != null && SaveData.GetLabel(below.label) == 0){
 			ch = Game.NewSprite(px + 40, py + 140 - 10 + 60, "chrt_element05", 9);
 			scroll.Add(ch);
 		}
 		
-		switch(l)
+		switch(linkType)
 		{
 		case 1:
 		case 3:
