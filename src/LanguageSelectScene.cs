@@ -246,8 +246,8 @@ public class LanguageSelectScene : SceneBase
 
             // The file holds the LanguageData fields as JSON, encoded as UTF-8.
             string jsonstr = JsonUtility.ToJson(langdata);
-            byte[] bt = Encoding.UTF8.GetBytes(jsonstr);
-            File.WriteAllBytes(filepath, bt);
+            byte[] bytes = Encoding.UTF8.GetBytes(jsonstr);
+            File.WriteAllBytes(filepath, bytes);
         }
     }
 
