@@ -42,7 +42,7 @@ public class EndingScene : SceneBase
 		int row = 0;
 		foreach (string data in script.Data)
 		{
-			GameObject gameObject = null;
+			GameObject line = null;
 			if (!data.StartsWith("//"))
 			{
 				if (data.StartsWith("%r"))
@@ -50,16 +50,16 @@ public class EndingScene : SceneBase
 					string text = data.Substring(2);
 					// The %r prefix is cut off and the line is drawn in red; rows are 64 units
 					// apart and start at y=960, below the screen.
-					gameObject = Game.NewText(0f, 960 + row * 64, 22, text, 32, new Rect(0f, 960 + row * 64, 1280f, 128f), Color.red, Game.TextAlign.Center);
+					line = Game.NewText(0f, 960 + row * 64, 22, text, 32, new Rect(0f, 960 + row * 64, 1280f, 128f), Color.red, Game.TextAlign.Center);
 				}
 				else
 				{
-					gameObject = Game.NewText(0f, 960 + row * 64, 22, data, 32, new Rect(0f, 960 + row * 64, 1280f, 128f), Color.white, Game.TextAlign.Center);
+					line = Game.NewText(0f, 960 + row * 64, 22, data, 32, new Rect(0f, 960 + row * 64, 1280f, 128f), Color.white, Game.TextAlign.Center);
 				}
 			}
-			if (gameObject != null)
+			if (line != null)
 			{
-				MessageBuffer.Add(gameObject);
+				MessageBuffer.Add(line);
 			}
 			row++;
 		}
@@ -94,13 +94,13 @@ public class EndingScene : SceneBase
 				AddSceneChangeTask(delegate
 				{
 					// Once the scene changes, MainScene, if present, is told to go on.
-					GameObject gameObject = GameObject.Find("MainScene");
-					if (gameObject != null)
+					GameObject mainObject = GameObject.Find("MainScene");
+					if (mainObject != null)
 					{
-						MainScene component = gameObject.GetComponent<MainScene>();
-						if (component != null)
+						MainScene mainScene = mainObject.GetComponent<MainScene>();
+						if (mainScene != null)
 						{
-							component.Operate();
+							mainScene.Operate();
 						}
 					}
 				});
