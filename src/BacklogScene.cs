@@ -62,7 +62,7 @@ public class BacklogScene : SceneBase {
 			return ;
 		}
 		int n = 0;
-		int voiceCounter = 0;
+		int index = 0;
 		int py = 80;
 		foreach(MainScene.BackLog log in list)
 		{
@@ -83,7 +83,7 @@ public class BacklogScene : SceneBase {
 			if(string.Empty != log.voice && null != log.voice){
 				// Copied per iteration so each button's delegate keeps its own index into the
 				// list.
-				int count = voiceCounter;
+				int count = index;
 				Button voiceButton = Game.NewButton(330, (py + currentPyOld) / 2 - 30, "log_vo_off", 30);
 				voiceButton.OnClicked = delegate () {
 					string[] voice = list[count].voice.Split('|');
@@ -99,7 +99,7 @@ public class BacklogScene : SceneBase {
 			// Midpoint of the text block, used by the arrow keys to centre the view on this entry.
 			entry.PosY = ((py+currentPyOld)/2);
 			n++;
-			voiceCounter++;
+			index++;
 			py += 120;
 			yMax += 120;
 		}
@@ -149,13 +149,13 @@ public class BacklogScene : SceneBase {
 		};
 
 		
-		string dataStr = main.date;
-		if(null != main && null != dataStr){
-			if("other" != dataStr){
-				dataStr = dataStr.Replace("d", string.Empty);
+		string date = main.date;
+		if(null != main && null != date){
+			if("other" != date){
+				date = date.Replace("d", string.Empty);
 			}
-			if("none" != dataStr){
-				data = Game.NewSprite(30, 210, "data_" + dataStr, 30);
+			if("none" != date){
+				data = Game.NewSprite(30, 210, "data_" + date, 30);
 			}
 		}
 
