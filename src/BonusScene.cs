@@ -80,11 +80,9 @@ public class BonusScene : SceneBase {
 		
 		
 		if(null != VoiceName && !VoiceName.Equals(string.Empty)){
-			string vName = VoiceName;
-			string cName = VoiceChara;
 			// The scene ends when the voice finishes; with no voice name it never returns on its
 			// own.
-			SoundController.PlayVoice(vName, cName, delegate () {
+			SoundController.PlayVoice(VoiceName, VoiceChara, delegate () {
 				// Queued to run after the scene change, so the main scene continues once it is
 				// active again.
 				SceneBase.AddSceneChangeTask(delegate() {
