@@ -57,9 +57,9 @@ public class GameInitialize : MonoBehaviour
 		cam.AddComponent<CameraScript>();
 		DontDestroyOnLoad(cam);
 
-		GameObject svc = NewObject("StaticViewController", null);
-		svc.AddComponent<StaticViewController>();
-		DontDestroyOnLoad(svc);
+		GameObject staticView = NewObject("StaticViewController", null);
+		staticView.AddComponent<StaticViewController>();
+		DontDestroyOnLoad(staticView);
 
 		// SoundController's Awake routes its sources to MixerGroup 0 to 4, so the list is filled
 		// while the object is inactive and Awake runs on activation.
