@@ -60,10 +60,10 @@ public class Message : MonoBehaviour
 		}
 		// One character per 0.015 s at MessageSpeed 0, up to one per 0.075 s at 4.
 		time += Time.deltaTime;
-		int n = Mathf.Min(full.Length, (int)(time / (0.015f * (SaveData.Common.MessageSpeed + 1))));
-		if (n != shown)
+		int count = Mathf.Min(full.Length, (int)(time / (0.015f * (SaveData.Common.MessageSpeed + 1))));
+		if (count != shown)
 		{
-			shown = n;
+			shown = count;
 			Draw();
 		}
 	}
