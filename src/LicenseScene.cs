@@ -7,7 +7,7 @@ using UnityEngine;
 public class LicenseScene : SceneBase
 {
     private string[] imgList;
-    private SpriteBase Image;
+    private SpriteBase image;
     private int page;
 
     public override void SceneStart()
@@ -62,7 +62,7 @@ public class LicenseScene : SceneBase
 
 
         // page starts at 0, so the first image is shown.
-        Image = Game.NewSprite(0, 0, imgList[page],0);
+        image = Game.NewSprite(0, 0, imgList[page],0);
         Button btn = Game.NewButton(0, 10, "b01_off", 60);
         btn.OnClicked = () => {
             End();
@@ -93,12 +93,12 @@ public class LicenseScene : SceneBase
                 page = imgList.Length-1;
             }
 
-            if (Image != null)
+            if (image != null)
             {
                 // The old image is destroyed before the new one is created, so pages do not stack.
-                GameObject.Destroy(Image.gameObject);
+                GameObject.Destroy(image.gameObject);
             }
-            Image = Game.NewSprite(0, 0, imgList[page], 0);
+            image = Game.NewSprite(0, 0, imgList[page], 0);
         };
         Button Pagebtn_L = null;
         Button Pagebtn_R = null;
