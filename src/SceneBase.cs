@@ -28,11 +28,11 @@ public class SceneBase : MonoBehaviour
         sceneObject = GameObject.Find(name);
         var controllers = GameObject.FindGameObjectsWithTag("ViewController");
         // The last ViewController in the active scene wins if there are several.
-        foreach (var controller in controllers)
+        foreach (var controllerObject in controllers)
         {
-            if (controller.scene == SceneManager.GetActiveScene())
+            if (controllerObject.scene == SceneManager.GetActiveScene())
             {
-                this.controller = controller.GetComponent<ViewController>();
+                this.controller = controllerObject.GetComponent<ViewController>();
             }
         }
         SSView = GameObject.Find("ViewController/View");
