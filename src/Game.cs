@@ -170,7 +170,7 @@ public sealed class Game : MonoBehaviour
 		RenderTexture render = Resources.Load("Prefab/ScreenShotTexture") as RenderTexture;
 		Texture2D texture = new Texture2D(render.width, render.height);
 		RenderTexture.active = render;
-		texture.ReadPixels(new Rect(0f, 0f, (float)render.width, (float)render.height), 0, 0);
+		texture.ReadPixels(new Rect(0f, 0f, render.width, render.height), 0, 0);
 		texture.Apply();
 		byte[] bytes = texture.EncodeToJPG(90);
 		if (name != null)
@@ -388,7 +388,7 @@ public sealed class Game : MonoBehaviour
 		// x and y are top-left screen coordinates with y pointing down. They are turned into world
 		// coordinates centred on the screen, e.g. x=0 with a 200-wide texture gives -640+100=-540.
 		// Higher priority moves the sprite toward the camera.
-		gameObject.transform.position = ((!centerPos) ? new Vector3(x - 640f + texture.width / 2, -y + 360f - texture.height / 2, 0f - priority) : new Vector3(x, y, 0f - priority));
+		gameObject.transform.position = ((!centerPos) ? new Vector3(x - 640f + texture.width / 2, -y + 360f - texture.height / 2, -priority) : new Vector3(x, y, -priority));
 		gameObject.transform.parent = FindRootObject(SceneManager.GetActiveScene()).transform;
 		gameObject.name = image;
 		SpriteBase component = gameObject.GetComponent<SpriteBase>();
@@ -425,7 +425,7 @@ public sealed class Game : MonoBehaviour
 		// The empty image is shifted by half its size so that x,y is its top-left corner. The
 		// collider is sized at the temporary scale and then the scale is reset, leaving a w by h
 		// hit area with a 1x1 visual.
-		button.gameObject.transform.Translate(w / 2f, (0f - h) / 2f, 0f);
+		button.gameObject.transform.Translate(w / 2f, -h / 2f, 0f);
 		button.transform.localScale = new Vector3(w * 100f, h * 100f, 1f);
 		button.GetComponent<BoxCollider2D>().size = button.gameObject.GetComponent<Renderer>().bounds.size;
 		button.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -478,11 +478,11 @@ public sealed class Game : MonoBehaviour
 		{
 			// The small-text prefab is given four times the character size; this matches the ratio
 			// of 64 to 16 in GetMeshSize.
-			component.characterSize = (float)fontsize * 0.01f * 0.25f * 0.75f;
+			component.characterSize = fontsize * 0.01f * 0.25f * 0.75f;
 		}
 		else
 		{
-			component.characterSize = (float)fontsize * 0.01f * 0.25f * 0.75f * 4f;
+			component.characterSize = fontsize * 0.01f * 0.25f * 0.75f * 4f;
 		}
 		component.GetComponent<Renderer>().sortingOrder = Layer;
 		// The clone becomes a black copy, offset by 0.01 and pushed 1 unit back, so it draws
