@@ -179,8 +179,7 @@ public sealed class Game : MonoBehaviour
 		}
 		if (callback != null)
 		{
-			string image = Convert.ToBase64String(bytes);
-			callback(image);
+			callback(Convert.ToBase64String(bytes));
 		}
 		UnityEngine.Object.Destroy(texture);
 		render = null;
@@ -562,8 +561,7 @@ public sealed class Game : MonoBehaviour
 					{
 						Mono.StartCoroutine(Delay(0.5f, delegate
 						{
-							string str2 = ToastQueue.Dequeue();
-							ShowToast(str2);
+							ShowToast(ToastQueue.Dequeue());
 						}));
 					}
 				}));
@@ -663,10 +661,9 @@ public sealed class Game : MonoBehaviour
 		{
 			StaticViewController.Loading.gameObject.SetActive(false);
 		}
-		GameObject sceneObj = null;
 		// This relies on the root object having the same name as its scene; FindRootObject returns
 		// null otherwise.
-		sceneObj = FindRootObject(SceneManager.GetActiveScene());
+		GameObject sceneObj = FindRootObject(SceneManager.GetActiveScene());
 		SceneBase scene = sceneObj.GetComponent<SceneBase>();
 		scene.SceneActivate();
 		if (!overlay)
