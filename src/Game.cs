@@ -378,12 +378,12 @@ public sealed class Game : MonoBehaviour
 		// and BoxCollider2D for NewButton.
 		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate((!isButtonPrefab) ? SpritePrefab : ButtonPrefab, new Vector3(0f, 0f), Quaternion.identity);
 		Texture2D texture = (!LoadResource) ? LoadStreamImage(image, addCache) : LoadResourceImage(image, addCache);
-		Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
+		Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), UNITY_SCALE);
 		gameObject.GetComponent<SpriteRenderer>().sprite = sprite;
 		gameObject.GetComponent<SpriteRenderer>().sortingOrder = Layer;
 		// A scale of 100 with 100 pixels per unit makes one texture pixel one world unit, so the
 		// 1280x720 layout maps directly to world coordinates.
-		gameObject.transform.localScale = new Vector3(100f, 100f, 1f);
+		gameObject.transform.localScale = new Vector3(UNITY_SCALE, UNITY_SCALE, 1f);
 		// x and y are top-left screen coordinates with y pointing down. They are turned into world
 		// coordinates centred on the screen, e.g. x=0 with a 200-wide texture gives -640+100=-540.
 		// Higher priority moves the sprite toward the camera.
@@ -425,7 +425,7 @@ public sealed class Game : MonoBehaviour
 		// collider is sized at the temporary scale and then the scale is reset, leaving a w by h
 		// hit area with a 1x1 visual.
 		button.gameObject.transform.Translate(w / 2f, -h / 2f, 0f);
-		button.transform.localScale = new Vector3(w * 100f, h * 100f, 1f);
+		button.transform.localScale = new Vector3(w * UNITY_SCALE, h * UNITY_SCALE, 1f);
 		button.GetComponent<BoxCollider2D>().size = button.gameObject.GetComponent<Renderer>().bounds.size;
 		button.transform.localScale = new Vector3(1f, 1f, 1f);
 		button.name = "Button" + priority;
@@ -497,21 +497,21 @@ public sealed class Game : MonoBehaviour
 		// return to pixels.
 		if (align == TextAlign.Left)
 		{
-			gameObject.transform.position = new Vector3(x - 640f, -y + 360f - (inRect.height - size.y * 100f) / 2f, -priority);
+			gameObject.transform.position = new Vector3(x - 640f, -y + 360f - (inRect.height - size.y * UNITY_SCALE) / 2f, -priority);
 		}
 		if (align == TextAlign.Center)
 		{
-			gameObject.transform.position = new Vector3(x - 640f + (inRect.width - size.x * 100f) / 2f, -y + 360f - (inRect.height - size.y * 100f) / 2f, -priority);
+			gameObject.transform.position = new Vector3(x - 640f + (inRect.width - size.x * UNITY_SCALE) / 2f, -y + 360f - (inRect.height - size.y * UNITY_SCALE) / 2f, -priority);
 		}
 		if (align == TextAlign.Right)
 		{
-			gameObject.transform.position = new Vector3(x - 640f + (inRect.width - size.x * 100f), -y + 360f - (inRect.height - size.y * 100f) / 2f, -priority);
+			gameObject.transform.position = new Vector3(x - 640f + (inRect.width - size.x * UNITY_SCALE), -y + 360f - (inRect.height - size.y * UNITY_SCALE) / 2f, -priority);
 		}
 		if (align == TextAlign.None)
 		{
 			gameObject.transform.position = new Vector3(x - 640f, -y + 360f, -priority);
 		}
-		gameObject.transform.localScale = new Vector3(100f, 100f, 1f);
+		gameObject.transform.localScale = new Vector3(UNITY_SCALE, UNITY_SCALE, 1f);
 		return gameObject;
 	}
 
@@ -575,7 +575,7 @@ public sealed class Game : MonoBehaviour
 		for (int i = 0; i < anim.Length; i++)
 		{
 			Texture2D texture = LoadStreamImage(anim[i]);
-			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
+			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), UNITY_SCALE);
 			array[i] = sprite;
 		}
 		return array;
