@@ -52,7 +52,7 @@ public class Button : SpriteBase
 	public void SetPressedImage (string str){
 		if (str != string.Empty && str != null && str != PressedImageName) {
 			Texture2D img = Game.LoadStreamImage (str, true);
-			Sprite sprite = Sprite.Create(img, new Rect (0, 0, img.width, img.height), new Vector2 (0.5f, 0.5f), 100.0f);
+			Sprite sprite = Sprite.Create(img, new Rect (0, 0, img.width, img.height), new Vector2 (0.5f, 0.5f), Game.UNITY_SCALE);
 			PressedImage = sprite;
 			PressedImageName = str;
 		} 
@@ -68,7 +68,7 @@ public class Button : SpriteBase
 		// reapplies it.
 		if (str != string.Empty && str != null && str != NormalImageName) {
 			Texture2D img = Game.LoadStreamImage (str, true);
-			Sprite sprite = Sprite.Create(img, new Rect (0, 0, img.width, img.height), new Vector2 (0.5f, 0.5f), 100.0f);
+			Sprite sprite = Sprite.Create(img, new Rect (0, 0, img.width, img.height), new Vector2 (0.5f, 0.5f), Game.UNITY_SCALE);
 			NormalImage = sprite;
 			NormalImageName = str;
 		} 

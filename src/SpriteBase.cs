@@ -38,7 +38,7 @@ public class SpriteBase : MonoBehaviour
 	public void Scale(Vector3 value)
 	{
 		// Incoming scale is multiplied by 100 before it is applied.
-		GameExtention.ScaleTo(base.gameObject, value * 100f);
+		GameExtention.ScaleTo(base.gameObject, value * Game.UNITY_SCALE);
 	}
 
 	private void FixedUpdate()
@@ -91,7 +91,7 @@ public class SpriteBase : MonoBehaviour
 	public void SetTexture(string image)
 	{
 		Texture2D texture = Game.LoadStreamImage(image, true);
-		GetComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
+		GetComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), Game.UNITY_SCALE);
 		ImageName = image;
 		Size = new Vector2(texture.width, texture.height);
 	}
