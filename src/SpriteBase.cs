@@ -43,7 +43,7 @@ public class SpriteBase : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		delta += (double)Time.fixedDeltaTime;
+		delta += Time.fixedDeltaTime;
 		// Advances at most one frame per 1/30 s, so animation speed does not depend on the physics
 		// step rate.
 		if (delta < 1.0 / 30.0)
@@ -150,7 +150,7 @@ public class SpriteBase : MonoBehaviour
 			// Turns top-left pixel coordinates on a 1280x720 screen into centre-based world
 			// coordinates, shifted by half the sprite size so x and y name its top-left corner; y
 			// is flipped because world y points up.
-			base.gameObject.transform.position = new Vector3(x - 640f + Width() / 2f, 0f - y + 360f - Height() / 2f, base.gameObject.transform.position.z);
+			base.gameObject.transform.position = new Vector3(x - 640f + Width() / 2f, -y + 360f - Height() / 2f, base.gameObject.transform.position.z);
 		}
 	}
 
