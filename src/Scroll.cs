@@ -167,8 +167,7 @@ public class Scroll: MonoBehaviour {
 			}
 		}
 		Debug.Log("Bounds" + minX + "," + maxX + "," + minY + "," + maxY);
-		float width = inRect.width;
-		yMin = 0 - margin.y;
+		yMin = -margin.y;
 		yMax = Mathf.Max(maxY - minY - inRect.height,0) +margin.height;
 		//できるだけものがちょっとでも見えるように端ではかくしてる
 		xMin = -Mathf.Max(maxX - minX - inRect.width,0) - margin.x  ;
