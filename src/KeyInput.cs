@@ -183,7 +183,7 @@ public class KeyInput : MonoBehaviour {
 	/// one flag shared by both directions, so a flip from left to right is seen as held without a
 	/// new press.
 	/// </summary>
-	bool Axis(string axis, double threshold, KeyPhase p = KeyPhase.Default)
+	bool Axis(string axis, double threshold, KeyPhase phase = KeyPhase.Default)
 	{
 		int sign = Math.Sign(threshold);
 		float val = Input.GetAxis(axis);
@@ -195,12 +195,12 @@ public class KeyInput : MonoBehaviour {
 		// An axis counts as held only after a press frame has set its flag; the flag is flipped at
 		// end of frame so that Press is true for exactly one frame and Default starts the frame
 		// after.
-		if (Math.Abs(val) > Math.Abs(threshold) && Math.Sign(val) == sign && p == KeyPhase.Default && AxisFlag[axis]) {
+		if (Math.Abs(val) > Math.Abs(threshold) && Math.Sign(val) == sign && phase == KeyPhase.Default && AxisFlag[axis]) {
 			result = true;
-		} else if (Math.Abs(val) > Math.Abs(threshold) && Math.Sign(val) == sign && p == KeyPhase.Press && !AxisFlag[axis]) {
+		} else if (Math.Abs(val) > Math.Abs(threshold) && Math.Sign(val) == sign && phase == KeyPhase.Press && !AxisFlag[axis]) {
 			result = true;
 			StartCoroutine(Game.EndFrame(()=>{AxisFlag[axis] = true;}));
-		} else if (Math.Abs(val) <= 0.2 && p == KeyPhase.Release && AxisFlag[axis]) {
+		} else if (Math.Abs(val) <= 0.2 && phase == KeyPhase.Release && AxisFlag[axis]) {
 			result = true;
 		}
 		if (Math.Abs(val) <= 0.2 && AxisFlag[axis]) {
