@@ -435,7 +435,7 @@ public class KeyInput : MonoBehaviour {
 
 
 			var shortcuts = new Button[]{ShortcutCancel,ShortcutMenu,ShortcutOption,ShortcutL1,ShortcutR1};
-			var fucs = new Func<KeyPhase,bool>[]{Cancel,Menu,Option,L1,R1};
+			var shortcutKeys = new Func<KeyPhase,bool>[]{Cancel,Menu,Option,L1,R1};
 			for (int i = 0; i < shortcuts.Length; i++) {
 				var shortcut = shortcuts[i];
 				// A shortcut is skipped unless it has a SpriteRenderer, because its pressed and
@@ -444,7 +444,7 @@ public class KeyInput : MonoBehaviour {
 					continue;
 				}
 
-				if (fucs[i](KeyPhase.Release)) {
+				if (shortcutKeys[i](KeyPhase.Release)) {
 					if (shortcut != null) {
 						if (shortcut.NormalImage != null) {
 							shortcut.GetComponent<SpriteRenderer> ().sprite = shortcut.NormalImage;
@@ -460,7 +460,7 @@ public class KeyInput : MonoBehaviour {
 							break;
 						}
 					}
-				} else if(fucs[i](KeyPhase.Press)) {
+				} else if(shortcutKeys[i](KeyPhase.Press)) {
 					if (shortcut.PressedImage != null) {
 						shortcut.GetComponent<SpriteRenderer> ().sprite = shortcut.PressedImage;
 					}
@@ -566,8 +566,8 @@ public class KeyInput : MonoBehaviour {
 		} else if (Input.GetMouseButtonUp (0)) {
 			var raycastHits = RaycastHitAll ();
 			if (raycastHits != null && raycastHits.Length > 0) {
-				foreach (var raytemp in raycastHits) {
-					var button = raytemp.collider.gameObject.GetComponent<Button> ();
+				foreach (var raycastHit in raycastHits) {
+					var button = raycastHit.collider.gameObject.GetComponent<Button> ();
 					if (button == null) {
 						continue;
 					}
