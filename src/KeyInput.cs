@@ -752,10 +752,10 @@ public class KeyInput : MonoBehaviour {
 	/// <summary>
 	/// オブジェクト同士の距離測定
 	/// </summary>
-	private static double getMLength(GameObject b, GameObject t, float xWeight, float yWeight)
+	private static double getMLength(GameObject origin, GameObject other, float xWeight, float yWeight)
 	{
-		if (b == null || t == null) return float.MaxValue;
-		return (Mathf.Abs (b.transform.position.x - t.transform.position.x) * xWeight) + (Mathf.Abs(b.transform.position.y - t.transform.position.y) * yWeight);
+		if (origin == null || other == null) return float.MaxValue;
+		return (Mathf.Abs (origin.transform.position.x - other.transform.position.x) * xWeight) + (Mathf.Abs(origin.transform.position.y - other.transform.position.y) * yWeight);
 	}
 
 
