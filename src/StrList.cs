@@ -474,39 +474,39 @@ public class StrList : MonoBehaviour {
 	public static string changeENText(string text) {
 
 		// シングルクォートで囲われた単語を変換
-		int single_cortion_index=text.IndexOf("'");
+		int single_quote_index=text.IndexOf("'");
 		
 		// Each pass turns at least one straight quote into a typographic one, so the loop ends.
 		// When no enclosed pair fits the pattern, every remaining quote becomes a closing mark.
-		while(single_cortion_index>=0){
+		while(single_quote_index>=0){
 			// Group a is greedy, so each pass converts the last pair whose opening quote follows a
 			// line break, a double quote, a space or a %-code and whose closing quote precedes a
 			// line break, quote, comma, period, space or %-code. For example, "say 'hi' now"
 			// becomes "say ‘hi’ now".
-			string serch = @"(?<a>.*)(?<d>@n|" + "\"| |"+"\"%.{3}| %.{3})'(?<b>.*)'(?<e>@n|"+"\"|,|\\.| |%.{3}@n|%.{3}"+"\"|%.{3} |%.{3}\\.)(?<c>.*)";
-			if(Regex.IsMatch(text,serch)){
-				text = Regex.Replace(text,serch,"${a}${d}‘${b}’${e}${c}");
+			string pattern = @"(?<a>.*)(?<d>@n|" + "\"| |"+"\"%.{3}| %.{3})'(?<b>.*)'(?<e>@n|"+"\"|,|\\.| |%.{3}@n|%.{3}"+"\"|%.{3} |%.{3}\\.)(?<c>.*)";
+			if(Regex.IsMatch(text,pattern)){
+				text = Regex.Replace(text,pattern,"${a}${d}‘${b}’${e}${c}");
 			}else{
 				//その他は全てそのまま置き換え
 				text = text.Replace("'","’");
 			}
 			// Recount after the rewrite. If no quote is left, the loop exits.
-			single_cortion_index=text.IndexOf("'");
+			single_quote_index=text.IndexOf("'");
 		}
 		
 		// ダブルクォートで囲われた単語を変換
-		int double_corcion_index=text.IndexOf(@"""");
+		int double_quote_index=text.IndexOf(@"""");
 		
 		// Group a is greedy, so each pass pairs the last two remaining double quotes. For example,
 		// "a" "b" converts the "b" pair first and then the "a" pair.
-		while(double_corcion_index>=0){
+		while(double_quote_index>=0){
 			if(Regex.IsMatch(text,@"(?<a>.*)""(?<b>.*)""(?<c>.*)")){
 				text = Regex.Replace(text,@"(?<a>.*)""(?<b>.*)""(?<c>.*)","${a}“${b}”${c}");
 			}else{
 				//その他は全てそのまま置き換え
 				text = text.Replace(@"""","”");
 			}
-			double_corcion_index=text.IndexOf(@"""");
+			double_quote_index=text.IndexOf(@"""");
 		}
 		
 		
