@@ -114,16 +114,16 @@ public class VideoPlayer : MonoBehaviour {
 			target.GetComponent<VideoPlayer> ().onEnd = onEnd;
 		}
 		
-		Button b=Game.NewEmptyButton(0, 0, 1280, 720, 0);
-		b.name="Next";
-		b.GetComponent<Renderer>().sortingOrder=Game.LayerUI; // クリックを受け付けるよう前面に置く
+		Button skipButton=Game.NewEmptyButton(0, 0, 1280, 720, 0);
+		skipButton.name="Next";
+		skipButton.GetComponent<Renderer>().sortingOrder=Game.LayerUI; // クリックを受け付けるよう前面に置く
 		
-		b.OnClicked = () => {
+		skipButton.OnClicked = () => {
 			target.GetComponent<VideoPlayer>().End();
 		};
 		
 		// The button is parented to target so that Destroy(target) removes it too.
-		b.transform.parent = target.transform;
+		skipButton.transform.parent = target.transform;
 		
 		return target;
 	}
