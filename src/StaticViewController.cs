@@ -23,13 +23,13 @@ public class StaticViewController : MonoBehaviour
 			UnityEngine.Object.DontDestroyOnLoad(ScreenShotCamera);
 			ScreenShotCamera.gameObject.SetActive(value: false);
 		}
-		GameObject gameObject = new GameObject();
-		gameObject.transform.parent = null;
-		gameObject.name = "HideBox";
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		GameObject hideBox = new GameObject();
+		hideBox.transform.parent = null;
+		hideBox.name = "HideBox";
+		UnityEngine.Object.DontDestroyOnLoad(hideBox);
 		// Four black panels placed one screen width or height outside the 1280x720 area, covering
 		// whatever the wider or taller camera view shows past the edges.
-		Vector2[] array = new Vector2[4]
+		Vector2[] offsets = new Vector2[4]
 		{
 			new Vector2(-1280f, 0f),
 			new Vector2(1280f, 0f),
@@ -38,11 +38,11 @@ public class StaticViewController : MonoBehaviour
 		};
 		for (int i = 0; i < 4; i++)
 		{
-			Button button = Game.NewButton(array[i].x, array[i].y, "black", 0f, null, true);
+			Button button = Game.NewButton(offsets[i].x, offsets[i].y, "black", 0f, null, true);
 			button.Scale(new Vector3(80f, 45f));
 			// Sorting order 100 draws them above ordinary sprites.
 			button.GetComponent<SpriteRenderer>().sortingOrder = Game.LayerUI;
-			button.transform.parent = gameObject.transform;
+			button.transform.parent = hideBox.transform;
 		}
 	}
 
