@@ -387,7 +387,7 @@ public class OptionScene : SceneBase
 		Button button = null;
 		// Looks up a control and, as a side effect, sets the captured button variable used by the
 		// line after it.
-		Func<OptionScene.ButtonName, bool> buttonName = (OptionScene.ButtonName n) => {
+		Func<OptionScene.ButtonName, bool> tryGet = (OptionScene.ButtonName n) => {
 			bool flag;
 			if (!this.ButtonMap.ContainsKey(n))
 			{
@@ -400,76 +400,76 @@ public class OptionScene : SceneBase
 			}
 			return flag;
 		};
-		if (buttonName(OptionScene.ButtonName.SECRET))
+		if (tryGet(OptionScene.ButtonName.SECRET))
 		{
 			button.SetTexture((!SaveData.GetFlag(FlagType.Global, 1025) ? "b10_a_off" : "b10_a_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.HORROR))
+		if (tryGet(OptionScene.ButtonName.HORROR))
 		{
 			// Unlike the other toggles, a set flag shows the off image here.
 			button.SetTexture((SaveData.GetFlag(FlagType.Global, 70) ? "b10_a_off" : "b10_a_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.SKIP_ALL))
+		if (tryGet(OptionScene.ButtonName.SKIP_ALL))
 		{
 			button.SetTexture((!this.save.AllSkip ? "b10_d_on" : "b10_d_off"));
 		}
-		if (buttonName(OptionScene.ButtonName.BUTTON_HIDE))
+		if (tryGet(OptionScene.ButtonName.BUTTON_HIDE))
 		{
 			button.SetTexture((!this.save.ButtonHide ? "b10_a_off" : "b10_a_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.BUTTON_ARRANGE))
+		if (tryGet(OptionScene.ButtonName.BUTTON_ARRANGE))
 		{
 			button.SetTexture((!this.save.ButtonArrange ? "b10_b_off" : "b10_b_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.VIBRATE))
+		if (tryGet(OptionScene.ButtonName.VIBRATE))
 		{
 			button.SetTexture((!this.save.Vibration ? "b10_a_off" : "b10_a_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.QUALITY))
+		if (tryGet(OptionScene.ButtonName.QUALITY))
 		{
 			button.SetTexture((this.save.LowTexture ? "b10_c_off" : "b10_c_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.EFFECT_CUT))
+		if (tryGet(OptionScene.ButtonName.EFFECT_CUT))
 		{
 			button.SetTexture((!SaveData.GetFlag(FlagType.Global, 1027) ? "b10_k_off" : "b10_k_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.TEXT_SPEED))
+		if (tryGet(OptionScene.ButtonName.TEXT_SPEED))
 		{
 			// Knob x = start + 75 * index. Subtracting scrollY keeps the knob aligned with a list
 			// that has already been scrolled. Example: MessageSpeed 1 puts the knob 225 right of
 			// its start.
 			button.setPos(button.InitialPos.x + (float)(75 * (4 - this.save.MessageSpeed)), button.InitialPos.y - this.scroll.scrollY);
 		}
-		if (buttonName(OptionScene.ButtonName.AUTO_SPEED))
+		if (tryGet(OptionScene.ButtonName.AUTO_SPEED))
 		{
 			button.setPos(button.InitialPos.x + (float)(75 * (4 - this.save.AutoSpeed)), button.InitialPos.y - this.scroll.scrollY);
 		}
-		if (buttonName(OptionScene.ButtonName.TEXTBOX))
+		if (tryGet(OptionScene.ButtonName.TEXTBOX))
 		{
 			button.setPos(button.InitialPos.x + (float)(75 * this.save.Opacity), button.InitialPos.y - this.scroll.scrollY);
 		}
-		if (buttonName(OptionScene.ButtonName.FULL_SCREEN))
+		if (tryGet(OptionScene.ButtonName.FULL_SCREEN))
 		{
 			button.SetTexture((!Screen.fullScreen ? "b10_n_off" : "b10_n_on"));
 			this.FullScreen = Screen.fullScreen;
 		}
-		if (buttonName(OptionScene.ButtonName.SOUND_BGM))
+		if (tryGet(OptionScene.ButtonName.SOUND_BGM))
 		{
 			button.setPos(button.InitialPos.x + (float)(75 * this.save.BgmVolume), button.InitialPos.y - this.scroll.scrollY);
 		}
-		if (buttonName(OptionScene.ButtonName.SOUND_SE))
+		if (tryGet(OptionScene.ButtonName.SOUND_SE))
 		{
 			button.setPos(button.InitialPos.x + (float)(75 * this.save.SeVolume), button.InitialPos.y - this.scroll.scrollY);
 		}
-		if (buttonName(OptionScene.ButtonName.SOUND_SYSTEM))
+		if (tryGet(OptionScene.ButtonName.SOUND_SYSTEM))
 		{
 			button.SetTexture((!this.save.SystemSound ? "b10_a_off" : "b10_a_on"));
 		}
-		if (buttonName(OptionScene.ButtonName.RUBY))
+		if (tryGet(OptionScene.ButtonName.RUBY))
 		{
 			button.SetTexture((this.save.RubyMode ? "b10_g_on" : "b10_g_off"));
 		}
-		if (buttonName(OptionScene.ButtonName.SWITCH_KEY_SWAP))
+		if (tryGet(OptionScene.ButtonName.SWITCH_KEY_SWAP))
 		{
 			button.SetTexture((!this.save.SwapSwitchKey ? "b10_m_on" : "b10_m_off"));
 		}
