@@ -51,13 +51,13 @@ public class SoundController : MonoBehaviour
 		TextAsset textAsset = (TextAsset)Resources.Load(StrList.getScriptFolder() + "/sounddef");
 		// Splits only on CRLF; a file saved with LF line endings yields one long line and no
 		// entries.
-		string[] array = textAsset.text.Split(new string[1]
+		string[] lines = textAsset.text.Split(new string[1]
 		{
 			"\r\n"
 		}, StringSplitOptions.None);
-		foreach (string obj in array)
+		foreach (string line in lines)
 		{
-			string[] columns = obj.Split(',');
+			string[] columns = line.Split(',');
 			// Split always returns at least one element, so this check never skips; blank lines
 			// pass through and match neither kind.
 			if (columns.Length != 0)
@@ -74,7 +74,7 @@ public class SoundController : MonoBehaviour
 		}
 		// Builds one child AudioSource per channel, routed to a mixer group by index, so
 		// MixerGroup needs at least five entries (index 4 is used).
-		Func<string, int, AudioSource> func = (string name, int group) =>
+		Func<string, int, AudioSource> newSource = (string name, int group) =>
 		{
 			GameObject gameObject = new GameObject();
 			gameObject.transform.parent = base.transform;
@@ -84,13 +84,13 @@ public class SoundController : MonoBehaviour
 			component.outputAudioMixerGroup = MixerGroup[group];
 			return component;
 		};
-		this.Player = func("BGMSource", 0);
-		this.SePlayer = func("SESource", 1);
-		this.VoicePlayer = func("VoiceSource", 2);
+		this.Player = newSource("BGMSource", 0);
+		this.SePlayer = newSource("SESource", 1);
+		this.VoicePlayer = newSource("VoiceSource", 2);
 		// System sounds share the SE mixer group but have their own source, so they never cut off
 		// a playing effect.
-		this.SystemSePlayer = func("SystemSESource", 1);
-		this.VideoSoundPlayer = func("VideoSoundSource", 4);
+		this.SystemSePlayer = newSource("SystemSESource", 1);
+		this.VideoSoundPlayer = newSource("VideoSoundSource", 4);
 		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
 	}
 
