@@ -712,32 +712,32 @@ public class KeyInput : MonoBehaviour {
 			Button down = null;
 
 
-			foreach(var obj2 in list){
+			foreach(var other in list){
 				// 左方向について
-				if(obj.X > obj2.X && Math.Abs(obj.Y-obj2.Y) < yMax){
-					if(left==null){left = obj2;}
-					else if(getMLength(obj.gameObject, obj2.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, left.gameObject, xWeight, yWeight)){left = obj2;}
+				if(obj.X > other.X && Math.Abs(obj.Y-other.Y) < yMax){
+					if(left==null){left = other;}
+					else if(getMLength(obj.gameObject, other.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, left.gameObject, xWeight, yWeight)){left = other;}
 				}
 
 
 				// 右方向について
-				if(obj.X < obj2.X && Math.Abs(obj.Y-obj2.Y) < yMax){
-					if(right==null){right = obj2;}
-					else if(getMLength(obj.gameObject, obj2.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, right.gameObject, xWeight, yWeight)){right = obj2;}
+				if(obj.X < other.X && Math.Abs(obj.Y-other.Y) < yMax){
+					if(right==null){right = other;}
+					else if(getMLength(obj.gameObject, other.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, right.gameObject, xWeight, yWeight)){right = other;}
 				}
 
 
 				// 下方向について
-				if(obj.Y > obj2.Y && Math.Abs(obj.X-obj2.X) < xMax){
-					if(down==null){down = obj2;}
-					else if(getMLength(obj.gameObject, obj2.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, down.gameObject, xWeight, yWeight)){down = obj2;}
+				if(obj.Y > other.Y && Math.Abs(obj.X-other.X) < xMax){
+					if(down==null){down = other;}
+					else if(getMLength(obj.gameObject, other.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, down.gameObject, xWeight, yWeight)){down = other;}
 				}
 
 
 				// 上方向について
-				if(obj.Y < obj2.Y && Math.Abs(obj.X-obj2.X) < xMax){
-					if(up==null){up = obj2;}
-					else if(getMLength(obj.gameObject, obj2.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, up.gameObject, xWeight, yWeight)){up = obj2;}
+				if(obj.Y < other.Y && Math.Abs(obj.X-other.X) < xMax){
+					if(up==null){up = other;}
+					else if(getMLength(obj.gameObject, other.gameObject, xWeight, yWeight)<getMLength(obj.gameObject, up.gameObject, xWeight, yWeight)){up = other;}
 				}
 			}
 
@@ -774,14 +774,14 @@ public class KeyInput : MonoBehaviour {
 	/// Sets the sorting layer and order on all four corners so the cursor can be drawn above the
 	/// buttons.
 	/// </summary>
-	public void SetLayer(string layerName, int layerId){
-		TL.GetComponent<Renderer> ().sortingOrder = layerId;
+	public void SetLayer(string layerName, int sortingOrder){
+		TL.GetComponent<Renderer> ().sortingOrder = sortingOrder;
 		TL.GetComponent<Renderer> ().sortingLayerName = layerName;
-		BL.GetComponent<Renderer> ().sortingOrder = layerId;
+		BL.GetComponent<Renderer> ().sortingOrder = sortingOrder;
 		BL.GetComponent<Renderer> ().sortingLayerName = layerName;
-		TR.GetComponent<Renderer> ().sortingOrder = layerId;
+		TR.GetComponent<Renderer> ().sortingOrder = sortingOrder;
 		TR.GetComponent<Renderer> ().sortingLayerName = layerName;
-		BR.GetComponent<Renderer> ().sortingOrder = layerId;
+		BR.GetComponent<Renderer> ().sortingOrder = sortingOrder;
 		BR.GetComponent<Renderer> ().sortingLayerName = layerName;
 	}
 
