@@ -438,15 +438,15 @@ public class OptionScene : SceneBase
 			// Knob x = start + 75 * index. Subtracting scrollY keeps the knob aligned with a list
 			// that has already been scrolled. Example: MessageSpeed 1 puts the knob 225 right of
 			// its start.
-			button.setPos(button.InitialPos.x + (float)(75 * (4 - this.save.MessageSpeed)), button.InitialPos.y - this.scroll.scrollY);
+			button.setPos(button.InitialPos.x + 75 * (4 - this.save.MessageSpeed), button.InitialPos.y - this.scroll.scrollY);
 		}
 		if (tryGet(OptionScene.ButtonName.AUTO_SPEED))
 		{
-			button.setPos(button.InitialPos.x + (float)(75 * (4 - this.save.AutoSpeed)), button.InitialPos.y - this.scroll.scrollY);
+			button.setPos(button.InitialPos.x + 75 * (4 - this.save.AutoSpeed), button.InitialPos.y - this.scroll.scrollY);
 		}
 		if (tryGet(OptionScene.ButtonName.TEXTBOX))
 		{
-			button.setPos(button.InitialPos.x + (float)(75 * this.save.Opacity), button.InitialPos.y - this.scroll.scrollY);
+			button.setPos(button.InitialPos.x + 75 * this.save.Opacity, button.InitialPos.y - this.scroll.scrollY);
 		}
 		if (tryGet(OptionScene.ButtonName.FULL_SCREEN))
 		{
@@ -455,11 +455,11 @@ public class OptionScene : SceneBase
 		}
 		if (tryGet(OptionScene.ButtonName.SOUND_BGM))
 		{
-			button.setPos(button.InitialPos.x + (float)(75 * this.save.BgmVolume), button.InitialPos.y - this.scroll.scrollY);
+			button.setPos(button.InitialPos.x + 75 * this.save.BgmVolume, button.InitialPos.y - this.scroll.scrollY);
 		}
 		if (tryGet(OptionScene.ButtonName.SOUND_SE))
 		{
-			button.setPos(button.InitialPos.x + (float)(75 * this.save.SeVolume), button.InitialPos.y - this.scroll.scrollY);
+			button.setPos(button.InitialPos.x + 75 * this.save.SeVolume, button.InitialPos.y - this.scroll.scrollY);
 		}
 		if (tryGet(OptionScene.ButtonName.SOUND_SYSTEM))
 		{
@@ -482,7 +482,7 @@ public class OptionScene : SceneBase
 			}
 			if (this.ButtonMap.TryGetValue(key, out button))
 			{
-				button.setPos(button.InitialPos.x + (float)(75 * this.save.VoiceVolume[this.CharaMap[key]]), button.InitialPos.y - this.scroll.scrollY);
+				button.setPos(button.InitialPos.x + 75 * this.save.VoiceVolume[this.CharaMap[key]], button.InitialPos.y - this.scroll.scrollY);
 			}
 		}
 	}

@@ -111,11 +111,11 @@ public class SoundController : MonoBehaviour
 			this.bgmFadeCount++;
 			if (this.isFadeOut)
 			{
-				this.bgmFade = 1f - (1f * (float)this.bgmFadeCount / (float)this.bgmFadeMax);
+				this.bgmFade = 1f - (1f * this.bgmFadeCount / this.bgmFadeMax);
 			}
 			else
 			{
-				this.bgmFade = 1f * (float)this.bgmFadeCount / (float)this.bgmFadeMax;
+				this.bgmFade = 1f * this.bgmFadeCount / this.bgmFadeMax;
 			}
 			SetVolume(this.bgmFade);
 			if (this.bgmFadeMax < this.bgmFadeCount)
