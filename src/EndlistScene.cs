@@ -62,44 +62,44 @@ public class EndlistScene : SceneBase
 		}
 		if (SaveData.GetFlag(FlagType.Global, 27))
 		{
-			Button item = Game.NewButton(114f, 148f, "thumb/endTmb_01", 50f, null, true);
-			item.OnClicked = delegate
+			Button end1 = Game.NewButton(114f, 148f, "thumb/endTmb_01", 50f, null, true);
+			end1.OnClicked = delegate
 			{
 				Jump(StrList.getStr(16));
 			};
-			buttonList.Add(item);
+			buttonList.Add(end1);
 		}
 		if (SaveData.GetFlag(FlagType.Global, 28))
 		{
-			Button item2 = Game.NewButton(354f, 148f, "thumb/endTmb_02", 50f, null, true);
-			item2.OnClicked = delegate
+			Button end2 = Game.NewButton(354f, 148f, "thumb/endTmb_02", 50f, null, true);
+			end2.OnClicked = delegate
 			{
 				Jump(StrList.getStr(17));
 			};
-			buttonList.Add(item2);
+			buttonList.Add(end2);
 		}
 		if (SaveData.GetFlag(FlagType.Global, 29))
 		{
-			Button item3 = Game.NewButton(594f, 148f, "thumb/endTmb_03", 50f, null, true);
-			item3.OnClicked = delegate
+			Button end3 = Game.NewButton(594f, 148f, "thumb/endTmb_03", 50f, null, true);
+			end3.OnClicked = delegate
 			{
 				Jump(StrList.getStr(18));
 			};
-			buttonList.Add(item3);
+			buttonList.Add(end3);
 		}
 		if (SaveData.GetFlag(FlagType.Global, 30))
 		{
-			Button item4 = Game.NewButton(834f, 148f, (!SaveData.GetFlag(FlagType.Global, 75)) ? "thumb/endTmb_04a" : "thumb/endTmb_04b", 50f, null, true);
-			item4.OnClicked = delegate
+			Button end4 = Game.NewButton(834f, 148f, (!SaveData.GetFlag(FlagType.Global, 75)) ? "thumb/endTmb_04a" : "thumb/endTmb_04b", 50f, null, true);
+			end4.OnClicked = delegate
 			{
 				Jump(StrList.getStr(19));
 			};
-			buttonList.Add(item4);
+			buttonList.Add(end4);
 		}
 		// The special slots are always drawn, but they can be clicked and enter key order only
 		// when their flag is set.
-		Button button = Game.NewButton(1076f, 148f, (!SaveData.GetFlag(FlagType.Global, 150)) ? "thumb/end_yet_mini" : "thumb/end_sp_1", 50f, null, true);
-		button.OnClicked = delegate
+		Button special1 = Game.NewButton(1076f, 148f, (!SaveData.GetFlag(FlagType.Global, 150)) ? "thumb/end_yet_mini" : "thumb/end_sp_1", 50f, null, true);
+		special1.OnClicked = delegate
 		{
 			if (SaveData.GetFlag(FlagType.Global, 150))
 			{
@@ -108,10 +108,10 @@ public class EndlistScene : SceneBase
 		};
 		if (SaveData.GetFlag(FlagType.Global, 150))
 		{
-			buttonList.Add(button);
+			buttonList.Add(special1);
 		}
-		Button button2 = Game.NewButton(1155f, 148f, (!SaveData.GetFlag(FlagType.Global, 151)) ? "thumb/end_yet_mini" : "thumb/end_sp_2", 50f, null, true);
-		button2.OnClicked = delegate
+		Button special2 = Game.NewButton(1155f, 148f, (!SaveData.GetFlag(FlagType.Global, 151)) ? "thumb/end_yet_mini" : "thumb/end_sp_2", 50f, null, true);
+		special2.OnClicked = delegate
 		{
 			if (SaveData.GetFlag(FlagType.Global, 151))
 			{
@@ -120,7 +120,7 @@ public class EndlistScene : SceneBase
 		};
 		if (SaveData.GetFlag(FlagType.Global, 151))
 		{
-			buttonList.Add(button2);
+			buttonList.Add(special2);
 		}
 		// Numbered endings 1 to 27 use flags 31 to 57, so flag 57 above also unlocks number 27.
 		for (int l = 1; l <= 27; l++)
