@@ -63,13 +63,13 @@ public class LicenseScene : SceneBase
 
         // page starts at 0, so the first image is shown.
         image = Game.NewSprite(0, 0, imgList[page],0);
-        Button btn = Game.NewButton(0, 10, "b01_off", 60);
-        btn.OnClicked = () => {
+        Button back = Game.NewButton(0, 10, "b01_off", 60);
+        back.OnClicked = () => {
             End();
         };
-        btn.SetPressedImage("b01_on");
+        back.SetPressedImage("b01_on");
 
-        key.ShortcutCancel = btn;
+        key.ShortcutCancel = back;
 
         key.OnArrowKey = (d) => {
             if (d == KeyInput.Direction.Left)
@@ -100,30 +100,30 @@ public class LicenseScene : SceneBase
             }
             image = Game.NewSprite(0, 0, imgList[page], 0);
         };
-        Button Pagebtn_L = null;
-        Button Pagebtn_R = null;
+        Button pageLeft = null;
+        Button pageRight = null;
 
-        Pagebtn_L= Game.NewButton(60, 650, "ps_p03_off", 30);
-        Pagebtn_L.SetPressedImage("ps_p03_on");
-        Pagebtn_R = Game.NewButton(1130, 650, "ps_p04_off", 30);
-        Pagebtn_R.SetPressedImage("ps_p04_on");
+        pageLeft= Game.NewButton(60, 650, "ps_p03_off", 30);
+        pageLeft.SetPressedImage("ps_p03_on");
+        pageRight = Game.NewButton(1130, 650, "ps_p04_off", 30);
+        pageRight.SetPressedImage("ps_p04_on");
 
-        if(Pagebtn_L != null)
+        if(pageLeft != null)
         {
             // The on-screen buttons reuse the arrow-key handler, so paging and clamping behave the
             // same for every input.
-            Pagebtn_L.OnClicked = () => {
+            pageLeft.OnClicked = () => {
                 key.OnArrowKey(KeyInput.Direction.Left);
             };
-            Pagebtn_R.OnClicked = () => {
+            pageRight.OnClicked = () => {
                 key.OnArrowKey(KeyInput.Direction.Right);
             };
 
-            key.ShortcutL1 = Pagebtn_L;
-            key.ShortcutR1 = Pagebtn_R;
+            key.ShortcutL1 = pageLeft;
+            key.ShortcutR1 = pageRight;
         }
 
-        key.ShortcutCancel = btn;
+        key.ShortcutCancel = back;
     }
 
     private void End()
