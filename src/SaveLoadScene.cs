@@ -284,8 +284,8 @@ public class SaveLoadScene : SceneBase
                 }
             }
 
-            var dobj = Game.NewText(x + 130 - 20, y + 22, 40, date, 30, new Rect(x + 130 - 20, y + 22, 440, 40), color, Game.TextAlign.Right);
-            dobj.transform.parent = root.transform;
+            var text = Game.NewText(x + 130 - 20, y + 22, 40, date, 30, new Rect(x + 130 - 20, y + 22, 440, 40), color, Game.TextAlign.Right);
+            text.transform.parent = root.transform;
 
             //未プレイだったチャプター名
             string next = "";
@@ -309,12 +309,12 @@ public class SaveLoadScene : SceneBase
                 next = StrList.getStr(2);
             }
 
-            dobj = Game.NewText(x + 130 + 20, y + 80, 32, next, 22, new Rect(x + 130 + 20, y + 80, 300, 32), Color.cyan, Game.TextAlign.Left);
-            dobj.transform.parent = root.transform;
-            dobj = Game.NewText(x + 130 + 50, y + 80 + 32, 32, nextLabel, 20, new Rect(x + 130 + 50, y + 80 + 32, 300, 32), Color.cyan, Game.TextAlign.Left);
-            dobj.transform.parent = root.transform;
-            dobj = Game.NewText(x + 130 + 50, y + 80 + 64, 32, meta.LastMesMeta + "……", 20, new Rect(x + 130 + 50, y + 80 + 64, 300, 32), Color.yellow, Game.TextAlign.Left);
-            dobj.transform.parent = root.transform;
+            text = Game.NewText(x + 130 + 20, y + 80, 32, next, 22, new Rect(x + 130 + 20, y + 80, 300, 32), Color.cyan, Game.TextAlign.Left);
+            text.transform.parent = root.transform;
+            text = Game.NewText(x + 130 + 50, y + 80 + 32, 32, nextLabel, 20, new Rect(x + 130 + 50, y + 80 + 32, 300, 32), Color.cyan, Game.TextAlign.Left);
+            text.transform.parent = root.transform;
+            text = Game.NewText(x + 130 + 50, y + 80 + 64, 32, meta.LastMesMeta + "……", 20, new Rect(x + 130 + 50, y + 80 + 64, 300, 32), Color.yellow, Game.TextAlign.Left);
+            text.transform.parent = root.transform;
         }
         else
         {
@@ -324,9 +324,9 @@ public class SaveLoadScene : SceneBase
             {
                 name = "AUTO SAVE";
             }
-            var dobj = Game.NewText(x + 130 - 20, y + 22, 40, name, 30, new Rect(x + 130 - 20, y + 22, 440, 48), color, Game.TextAlign.Right);
-            dobj.transform.parent = root.transform;
-            SaveButtons.Add(dobj.GetComponent<SpriteBase>());
+            var text = Game.NewText(x + 130 - 20, y + 22, 40, name, 30, new Rect(x + 130 - 20, y + 22, 440, 48), color, Game.TextAlign.Right);
+            text.transform.parent = root.transform;
+            SaveButtons.Add(text.GetComponent<SpriteBase>());
         }
     }
 
