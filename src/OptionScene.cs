@@ -198,45 +198,45 @@ public class OptionScene : SceneBase
 	/// </summary>
 	private void DidSelectButton(OptionScene.ButtonName button, int i, string chara, string voice, int indexChange)
 	{
-		int num = 0;
+		int index = 0;
 		if (button == OptionScene.ButtonName.TEXT_SPEED)
 		{
 			// Speeds are stored inverted relative to knob position, so index = 4 - speed.
-			num = 4 - this.save.MessageSpeed;
+			index = 4 - this.save.MessageSpeed;
 		}
 		else if (button == OptionScene.ButtonName.AUTO_SPEED)
 		{
-			num = 4 - this.save.AutoSpeed;
+			index = 4 - this.save.AutoSpeed;
 		}
 		else if (button == OptionScene.ButtonName.TEXTBOX)
 		{
-			num = this.save.Opacity;
+			index = this.save.Opacity;
 		}
 		else if (button == OptionScene.ButtonName.SOUND_BGM)
 		{
-			num = this.save.BgmVolume;
+			index = this.save.BgmVolume;
 		}
 		else if (button == OptionScene.ButtonName.SOUND_SE)
 		{
-			num = this.save.SeVolume;
+			index = this.save.SeVolume;
 		}
 		// Relies on VOICE_CH1 through VOICE_CH18 being contiguous in the enum. Reordering the enum
 		// changes which buttons match.
 		if (button >= OptionScene.ButtonName.VOICE_CH1 && button <= OptionScene.ButtonName.VOICE_CH18)
 		{
-			string[] strArrays = chara.Split(new char[] { ',' });
-			num = this.save.VoiceVolume[int.Parse(strArrays[0])];
+			string[] ids = chara.Split(new char[] { ',' });
+			index = this.save.VoiceVolume[int.Parse(ids[0])];
 		}
-		num = num + indexChange;
-		if (num > 4)
+		index = index + indexChange;
+		if (index > 4)
 		{
-			num = 4;
+			index = 4;
 		}
-		if (num < 0)
+		if (index < 0)
 		{
-			num = 0;
+			index = 0;
 		}
-		this.DidSelectButton(button, num, chara, voice);
+		this.DidSelectButton(button, index, chara, voice);
 	}
 
 	/// <summary>
