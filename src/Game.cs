@@ -571,14 +571,14 @@ public sealed class Game : MonoBehaviour
 
 	public static Sprite[] NewFrameAnimation(string[] anim)
 	{
-		Sprite[] array = new Sprite[anim.Length];
+		Sprite[] sprites = new Sprite[anim.Length];
 		for (int i = 0; i < anim.Length; i++)
 		{
 			Texture2D texture = LoadStreamImage(anim[i]);
 			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), UNITY_SCALE);
-			array[i] = sprite;
+			sprites[i] = sprite;
 		}
-		return array;
+		return sprites;
 	}
 
 	public static void ChangeScene(string name, SceneMode mode = SceneMode.Additive)
