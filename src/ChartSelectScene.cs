@@ -181,11 +181,11 @@ public class ChartSelectScene : SceneBase {
 		{
 			"\r\n"
 		}, StringSplitOptions.None);
-		foreach (string text2 in whitelistLines)
+		foreach (string line in whitelistLines)
 		{
-			if (text2.Length != 0)
+			if (line.Length != 0)
 			{
-				string[] fields = text2.Split(',');
+				string[] fields = line.Split(',');
 				SaveWhiteList[fields[1]] = fields[0];
 			}
 		}
