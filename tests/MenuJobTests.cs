@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Jobs 8–14: in-game menu, scenario chart, save and load, options, licence pages, extras, end list.
+// In-game menu, scenario chart, save and load, options, licence pages, extras, end list.
 public class MenuJobTests
 {
 	// Line breaks (written @n in the data) are left out of the comparison.

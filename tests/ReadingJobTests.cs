@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1–7 of JOBS.md: start, language, splash, title, reading, reading modes, backlog.
+// Start, language, splash, title, reading, reading modes, backlog.
 public class ReadingJobTests
 {
 	static readonly string[] S = GameDriver.Script("scenario01_start");
