@@ -337,11 +337,11 @@ public class OptionScene : SceneBase
 		}
 		if (button == OptionScene.ButtonName.VOICE_ALL)
 		{
-			string[] strArrays = OptionScene.AllChara.Split(new char[] { ',' });
-			for (int i = 0; i < strArrays.Length; i++)
+			string[] ids = OptionScene.AllChara.Split(new char[] { ',' });
+			for (int i = 0; i < ids.Length; i++)
 			{
-				string str = strArrays[i];
-				this.save.VoiceVolume[int.Parse(str)] = index;
+				string id = ids[i];
+				this.save.VoiceVolume[int.Parse(id)] = index;
 			}
 		}
 		// Writes the volume to every id in the row's list. A sample line is then played with the
