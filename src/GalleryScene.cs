@@ -87,7 +87,7 @@ public class GalleryScene : SceneBase
 		key.ShortcutR1 = nextPage;
 		key.ShortcutCancel = back;
 		key.ShortcutMenu = endlist;
-		key.OnFlick = delegate(KeyInput.Direction dir, int num)
+		key.OnFlick = delegate(KeyInput.Direction dir, int count)
 		{
 			if (!(bg != null))
 			{
